@@ -1,0 +1,12 @@
+namespace ColorLib
+{
+    /// <summary>
+    /// Stores colors with a bool value only, as a set of colors.
+    /// </summary>
+    public class ColorCube : ColorLib.GenericColorCube<bool>
+    {
+        public ColorCube() : base() { }
+
+        public ColorCube(int size) : base(size) { }
+    }
+}

@@ -1,0 +1,176 @@
+using System;
+using System.IO;
+using System.Text;
+
+using System.Drawing;
+using System.Drawing.Imaging;
+
+namespace RyijyApp
+{
+	class RyijyPng
+	{
+      // Ryijy chunk identifier
+      private byte[] rsDp = new byte[] { (byte)'r', (byte)'s', (byte)'D', (byte)'p' };
+      private const int MAXCHUNKSIZE = 100000;
+
+      // image contained in this file, 32-bit image data
+      private Bitmap image;
+      public Bitmap Image 
+      {
+         get { return image; }
+         set { this.image = value; }
+      }
+      private CustomPalette palette;
+      public CustomPalette Palette
+      {
+         get { return palette; }
+         set { this.palette = value; }
+      }
+      
+      // returns the chunk type identifier used for the palette chunk
+      public byte[] RyijyChunk
+      {
+         get {
+            return rsDp;
+         }
+      }
+
+      public void Save(String filename)
+      {
+         // Without an image nothing is written, and any existing file is left as it is.
+         if(image == null)
+            return;
+         // end 0x49 0x45 0x4E 0x44 0xAE 0x42 0x60 0x82
+         using(FileStream sm = new FileStream(filename, FileMode.Create))
+         {
+            // saving of the image
+			   image.Save(sm, System.Drawing.Imaging.ImageFormat.Png);
+
+            // we are trying to add palette chunk at the end of png, 
+            // it must be inserted beofre the end chunk
+            if(palette == null)
+               return;
+
+            // saving colors and header etc.
+            StringWriter t = new StringWriter();
+            // Format version line; Load refuses any chunk whose first line is not "1".
+            t.WriteLine("1");
+            t.WriteLine(palette.PaletteName);
+            palette.Save(t);
+            // encode palette string with UTF8
+            byte[] files = Encoding.UTF8.GetBytes(t.ToString());
+            //add crc and length to files
+            byte[] b = new byte[12 + files.Length];
+            // Big-endian length of the data field only, excluding type and CRC. For example, 300
+            // bytes of text gives 00 00 01 2C.
+            b[0] = Convert.ToByte((0xFF) & (files.Length >> 24));
+            b[1] = Convert.ToByte((0xFF) & (files.Length >> 16));
+            b[2] = Convert.ToByte((0xFF) & (files.Length >> 8));
+            b[3] = Convert.ToByte((0xFF) & (files.Length));
+            // cocate header
+            rsDp.CopyTo(b, 4);
+            files.CopyTo(b, 8);
+            // insert CRC
+            Crc32 crc = new Crc32();
+            // The PNG chunk CRC covers the type and data but not the length, so it starts at
+            // offset 4.
+            crc.InsertCrcToEnd(b, 4);
+            // save length, header and CRC
+            long p = sm.Position;
+            // The last 12 bytes written by image.Save are the IEND chunk (zero length, type, CRC).
+            // Stepping back overwrites it, so the palette chunk lands before the end marker and
+            // IEND is written again after it.
+            sm.Position = p - 12;
+            sm.Write(b,0, b.Length);
+            // end chunk again
+            byte[] end = new byte[]{0x00, 0x00, 0x00, 0x00, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82};
+            // IEND has no data, so its CRC is the fixed value over the type bytes alone.
+            sm.Write(end, 0, end.Length);
+         }
+      }
+
+      /// <summary>
+      /// Returns false rather than reading past the buffer when fewer than four bytes follow
+      /// offset.
+      /// </summary>
+      public bool IsMyChunk(byte[] buf, int offset)
+      {
+         if(buf.Length < offset + rsDp.Length)
+            return false;
+         for(int x=0; x < rsDp.Length; x++)
+         {
+            if(rsDp[x] != buf[offset+x])
+               return false;
+         }
+         return true;
+      }
+      
+      public void Load(string filename)
+      {
+         using(FileStream sm = new FileStream(filename, FileMode.Open))
+         {
+            // Load the whole image
+            image = new Bitmap(sm);
+            
+            bool found = false;
+            long position = 0;
+            int length = 0;
+            // We walk the png chunks from the start to find the palette chunk
+            byte[] int_array = new byte[8];
+            sm.Seek(position, SeekOrigin.Begin);
+            // Eight bytes of PNG signature; only the leading 0x89 byte is tested.
+            if(sm.Read(int_array, 0, 8) != 8 || int_array[0] != 0x89)
+            {
+               palette = null;
+               return;
+            }
+            position = 8;
+            while(!found)
+            {
+               sm.Seek(position, SeekOrigin.Begin);
+               // Reaching the end of the stream without finding the chunk means the file has no
+               // palette.
+               if(sm.Read(int_array, 0, 8) != 8)
+               {
+                  palette = null;
+                  return;
+               }
+               // Chunk length is stored big-endian.
+               length = ((int)int_array[0]) << 24;
+               length += ((int)int_array[1]) << 16;
+               length += ((int)int_array[2]) << 8;
+               length += ((int)int_array[3]);
+               
+               if(IsMyChunk(int_array, 4))
+               {
+                  found = true;
+               } else if(length >= 0) {
+                  // Each chunk spans length + 12 bytes (length, type, CRC). A 13-byte IHDR at
+                  // position 8 moves the walk to 33.
+                  position += length + 12;
+               } else {
+                  throw new Exception("Invalid Ryijy Stitch Designer file");   
+               }
+            }
+
+            // Lengths of zero or at least MAXCHUNKSIZE leave the palette unchanged.
+            if(found && length > 0 && length < MAXCHUNKSIZE)
+            {
+               // Load the rest of ryijystitchdesigner plugin chunk
+               byte[] array = new byte[length];
+               // The stream already sits just past the type field, at the start of the data.
+               sm.Read(array, 0, length);
+               string file = Encoding.UTF8.GetString(array);
+               StringReader t = new StringReader(file);
+               palette = new CustomPalette();
+               string ty = t.ReadLine();
+               if(ty != "1")
+                  throw new Exception("Invalid Ryijy Stitch Designer file");
+               palette.PaletteName = t.ReadLine();
+               palette.Load(t);
+            }
+         }
+      }
+      
+	}
+}
