@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using ColorLib;
 using System.Threading;
-using ColorPicker;
 
 
 namespace RyijyApp
@@ -21,7 +20,7 @@ namespace RyijyApp
         private Control owner;
 
         private int targetDepthColors;
-        private Dictionary<Color, int> targetHistogram = new Dictionary<Color, int>();
+        private ColorHistogram targetHistogram = new ColorHistogram();
         private Bitmap targetImage;
         private int scaledColors;
         private int targetDepth;
@@ -86,7 +85,7 @@ namespace RyijyApp
         #endregion
 
         #region Properties
-        public Dictionary<Color, int> TargetHistogram
+        public ColorHistogram TargetHistogram
         {
             get { return targetHistogram; }
         }
@@ -136,7 +135,7 @@ namespace RyijyApp
             {
                 // Number of distinct colours in the last cached histogram. It is zero before any
                 // result exists.
-                return targetHistogram.Keys.Count;
+                return targetHistogram.Count;
             }
 
         }

@@ -59,12 +59,12 @@ namespace RyijyApp
         }
 
         /// <summary>
-        /// The palette name is the file name after the last backslash. A trailing "_palette.txt"
+        /// The palette name is the file name after the last directory separator. A trailing "_palette.txt"
         /// (12 characters) is removed, so "wool_palette.txt" gives "wool".
         /// </summary>
         public bool Load(string file)
         {
-            int i = file.LastIndexOf('\\');
+            int i = file.LastIndexOf(Path.DirectorySeparatorChar);
             fileName = file;
             paletteName = i < 0 ? file : file.Substring(i + 1);
             if (paletteName.EndsWith("_palette.txt"))

@@ -1370,6 +1370,8 @@ namespace RyijyApp
             // comboBoxSizes lists RyijyProperties.Sizes, and comboBoxSizes_SelectedIndexChanged
             // indexes the same list by SelectedIndex.
             ryijyPropBindingSource.DataSource = imageProcessor.RyijyProperties;
+            // Mono resolves the member only when it is set after the parent's data source.
+            sizesBindingSource.DataMember = "Sizes";
             // Initialize UI elements
             comboBoxColorPresets.SelectedIndex = 0;
             imageProcessor.ColorsChanged += new EventHandler(imageProcessor_ColorsChanged);
@@ -1728,7 +1730,6 @@ namespace RyijyApp
             {
                 trackBarColors2.Value = imageProcessor.RemovedColors;
             }
-            labelColorTarget.Text = trackBarColors2.Value.ToString();
             textBoxColorTarget.Text = trackBarColors2.Value.ToString();
 
             SetColorTargetLabel();
@@ -3041,7 +3042,7 @@ namespace RyijyApp
             else
             {
                 basePath = Application.UserAppDataPath;
-                int slash = basePath.LastIndexOf('\\');
+                int slash = basePath.LastIndexOf(Path.DirectorySeparatorChar);
                 basePath = basePath.Substring(0, slash);
 
                 string path = basePath + @"\1.3.2.0";

@@ -14,7 +14,7 @@ namespace RyijyApp
 		private string size = "";
 		public RyijySize(string sizeName, int width_, int height_)
 		{
-			size = sizeName;
+			size = string.Format(sizeName, width_, height_);
 			width = width_;
 			height = height_;
 		}

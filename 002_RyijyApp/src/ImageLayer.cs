@@ -54,12 +54,6 @@ namespace RyijyApp
 			if (picture == null)
 				return;
 
-			// Rectangle from which pixels are taken.
-			RectangleF srcF = src;
-			// Shifting the source by half a pixel keeps nearest-neighbour sampling centred, so
-			// edge pixels are not cut to half size.
-			srcF.Offset(-0.5f, -0.5f);
-
 			// A new ImageAttributes is made on each render and the matrix is applied only when
 			// set; without it colours are drawn unchanged.
 			ImageAttributes imageAttr = new ImageAttributes();
@@ -76,15 +70,16 @@ namespace RyijyApp
 				Convert.ToInt32(to.X), Convert.ToInt32(to.Y),
 				Convert.ToInt32(to.Width), Convert.ToInt32(to.Height));
 
-			grPhoto.DrawImage(picture,
-				toI, // Destination rect
-				srcF.X, // Source rect position
-				srcF.Y,
-				srcF.Width, // Source rect size
-				srcF.Height,
-				GraphicsUnit.Pixel,
-				imageAttr // attributes
-				);
+			// libgdiplus scales source rectangles bilinearly whatever the InterpolationMode, so the
+			// visible part is copied 1:1 with the attributes and then scaled without a source rect.
+			Rectangle srcI = Rectangle.Round(src);
+			using (Bitmap part = new Bitmap(srcI.Width, srcI.Height))
+			{
+				using (Graphics gp = Graphics.FromImage(part))
+					gp.DrawImage(picture, new Rectangle(Point.Empty, srcI.Size),
+						srcI.X, srcI.Y, srcI.Width, srcI.Height, GraphicsUnit.Pixel, imageAttr);
+				grPhoto.DrawImage(part, toI);
+			}
 		}
 
 		#region Event implementation

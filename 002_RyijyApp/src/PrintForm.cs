@@ -198,6 +198,7 @@ namespace RyijyApp
         {
             // Reassigning the document and invalidating makes the preview rerun BeginPrint and
             // PrintPage with the current settings.
+            drawingCanvas1.EmptySymbolColor = transparentColor;
             printPreviewControl1.Document = printDocument1;   
             printPreviewControl1.InvalidatePreview();
         }
@@ -370,6 +371,7 @@ namespace RyijyApp
             printDialog1.Document = printDocument1;
             if (printDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
+                printDocument1.PrintController = new PrintControllerWithStatusDialog(new StandardPrintController());
                 printDocument1.Print();
                 // The form closes only after a confirmed print, and cancelling the dialog keeps it
                 // open.
