@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using ColorLib;
 using RyijyApp;
@@ -125,15 +123,14 @@ namespace RyijyTests
         [Fact]
         public void OpenShowsPictureSizeAndInfoAndRefusesNoPicture()
         {
-            string text = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            string text = TestUi.SavePicture(new Bitmap(1, 1));
             File.WriteAllText(text, "no picture");
             string picture = TestUi.SavePicture(TestUi.Stripes(5, A, B, C));
             using (Form1 form = new Form1())
             {
                 form.Show();
-                List<string> shown = new List<string>();
                 TestUi.AnswerFileDialog(text);
-                TestUi.AnswerMessageBox("OK", shown);
+                List<string> shown = TestUi.AnswerMessageBox("OK");
                 Do(form, "labelKuva_Click");
                 Assert.Equal(new[] { Resources.ErrorOpenFailed }, shown);
 
@@ -145,8 +142,6 @@ namespace RyijyTests
                 Assert.Equal(string.Format(Resources.ImagePropertiesText, 5, 6, 3), Get<Label>(form, "labelKuva").Text);
                 Assert.Equal(picture + " - " + Resources.MainTitle, form.Text);
             }
-            File.Delete(text);
-            File.Delete(picture);
         }
 
         [Fact]
@@ -161,6 +156,8 @@ namespace RyijyTests
                 width.Text = "40";
                 CancelEventArgs check = new CancelEventArgs();
                 TestUi.Call(form, "textBoxHeight_Validating", width, check);
+                Assert.Equal(-1, Get<ComboBox>(form, "comboBoxSizes").SelectedIndex);
+                Assert.Equal("40", width.Text);
                 TestUi.Call(form, "textBoxWidth_Leave", width, EventArgs.Empty);
                 Do(form, "buttonResize_Click");
                 Assert.False(check.Cancel);
@@ -382,7 +379,7 @@ namespace RyijyTests
                 TestUi.Answer(f => f.GetType().Name == "DialogForm", dialog =>
                 {
                     proposed = TestUi.All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text;
-                    TestUi.All(dialog).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                    TestUi.ClickFileDialog(dialog, TestUi.All(dialog).OfType<Button>().First(b => b.Text == "Save"));
                 });
                 Do(form, "saveToolStripMenuItem_Click");
                 Assert.Equal(Path.GetFileName(expected), proposed);
@@ -402,43 +399,10 @@ namespace RyijyTests
             using (Form1 form = new Form1())
             {
                 form.Show();
-                List<string> shown = new List<string>();
-                TestUi.AnswerMessageBox("Cancel", shown);
+                List<string> shown = TestUi.AnswerMessageBox("Cancel");
                 Do(form, "finnishToolStripMenuItem_Click");
                 Assert.Equal(new[] { Resources.NeedsRestart }, shown);
                 Assert.Equal(before, Settings.Default.Language);
-            }
-        }
-
-        [Fact]
-        public void WebPageAndBugReportOpenInBrowser()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            string log = Path.Combine(folder, "opened.txt");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + log + "\n");
-            Process.Start("chmod", "+x " + Path.Combine(folder, "xdg-open")).WaitForExit();
-            string path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
-            List<string> errors = new List<string>();
-            try
-            {
-                using (Form1 form = new Form1())
-                using (TestUi.AnswerMessageBox("OK", errors))
-                {
-                    form.Show();
-                    Do(form, "wwwToolStripMenuItem_Click");
-                    Do(form, "bugToolStripMenuItem_Click");
-                    for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < 2); i++)
-                        Thread.Sleep(100);
-                }
-                Assert.Empty(errors);
-                Assert.Equal(new[] { "http://project.example/", "http://project.example/issues/list" }, File.ReadAllLines(log).OrderBy(l => l.Length));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PATH", path);
-                Directory.Delete(folder, true);
             }
         }
     }

@@ -24,17 +24,19 @@ namespace RyijyTests
         }
 
         /// <summary>
-        /// Once a modal form that matches shows, answer is run on it.
+        /// Runs answer on the modal form that matches once it has been open for half a second:
+        /// Mono's file dialog hangs when closed while it still makes its thumbnails.
         /// </summary>
         static void WhenShown(Func<Form, bool> match, Action<Form> answer)
         {
             Timer timer = new Timer();
             timer.Interval = 100;
+            int ticks = 0;
             timer.Tick += delegate
             {
                 foreach (Form f in Application.OpenForms)
                 {
-                    if (f.Modal && match(f))
+                    if (f.Modal && f.Visible && match(f) && ++ticks == 5)
                     {
                         timer.Stop();
                         answer(f);
@@ -47,18 +49,19 @@ namespace RyijyTests
 
         /// <summary>
         /// A shown main window with the picture opened through File > Open, the file dialog
-        /// answered with a temporary PNG.
+        /// answered with a PNG in a folder of its own.
         /// </summary>
         static Form1 Open(Bitmap picture)
         {
-            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
-            picture.Save(file);
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            picture.Save(Path.Combine(folder, "picture.png"));
             Form1 form = new Form1();
             form.Show();
-            ((OpenFileDialog)Get(form, "openFileDialog1")).FileName = file;
-            WhenShown(f => f.AcceptButton != null, f => ((Button)f.AcceptButton).PerformClick());
+            ((OpenFileDialog)Get(form, "openFileDialog1")).FileName = Path.Combine(folder, "picture.png");
+            WhenShown(f => true, f => ((Button)f.AcceptButton).PerformClick());
             Click(form, "avaaToolStripMenuItem_Click", EventArgs.Empty);
-            File.Delete(file);
+            Directory.Delete(folder, true);
             return form;
         }
 
@@ -97,7 +100,6 @@ namespace RyijyTests
                     }
                 }
 
-                Console.WriteLine("DBG sel=" + ((System.Collections.Generic.List<int>)Get(form, "selectedColors")).Count + " n=" + list.VirtualListSize + " b=" + list.Items[0].Bounds);
                 string[] shown = null;
                 WhenShown(f => f is ColorForm, f =>
                 {

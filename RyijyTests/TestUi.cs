@@ -42,7 +42,7 @@ namespace RyijyTests
         /// Answers the next open form that <paramref name="which"/> accepts. The answer runs after
         /// the timer tick has returned: Mono's file dialog blocks when clicked from inside a tick.
         /// </summary>
-        public static Timer Answer(Func<Form, bool> which, Action<Form> answer)
+        public static void Answer(Func<Form, bool> which, Action<Form> answer)
         {
             Timer timer = new Timer();
             timer.Interval = 100;
@@ -55,7 +55,6 @@ namespace RyijyTests
                 form.BeginInvoke((Action)(() => answer(form)));
             };
             timer.Start();
-            return timer;
         }
 
         public static void Answer<T>(Action<T> answer) where T : Form
@@ -68,29 +67,64 @@ namespace RyijyTests
         /// </summary>
         public static void AnswerFileDialog(string fileName)
         {
+            // Mono's dialog starts in the last folder it used (~/.mono/mwf_config), else on the
+            // desktop; a missing one of both stops it with a message box.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
             Answer(f => f.GetType().Name == "DialogForm", dialog =>
             {
                 All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
-                All(dialog).OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
+                ClickFileDialog(dialog, All(dialog).OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save"));
             });
         }
 
         /// <summary>
-        /// Clicks the named button of the next message box and adds its text to <paramref name="texts"/>.
-        /// Disposing the returned timer withdraws the answer.
+        /// Clicks a file dialog's button while holding the lock of the dialog's thumbnail maker:
+        /// closing stops that thread under its lock, and Mono deadlocks if the thread is inside it
+        /// waiting for the UI thread. Otherwise the click waits for the UI thread's next turn.
         /// </summary>
-        public static Timer AnswerMessageBox(string button, List<string> texts)
+        public static void ClickFileDialog(Form dialog, Button button)
         {
-            return Answer(f => f.GetType().Name == "MessageBoxForm", box =>
+            Control view = All(dialog).First(c => c.GetType().Name == "MWFFileView");
+            object maker = view.GetType().GetField("thumbCreator", Members).GetValue(view);
+            object gate = maker == null ? new object() : maker.GetType().GetField("lockobject", Members).GetValue(maker);
+            if (!System.Threading.Monitor.TryEnter(gate))
+            {
+                dialog.BeginInvoke((Action)(() => ClickFileDialog(dialog, button)));
+                return;
+            }
+            try
+            {
+                button.PerformClick();
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(gate);
+            }
+        }
+
+        /// <summary>
+        /// Clicks the named button of the next message box; the returned list receives its text.
+        /// </summary>
+        public static List<string> AnswerMessageBox(string button)
+        {
+            List<string> texts = new List<string>();
+            Answer(f => f.GetType().Name == "MessageBoxForm", box =>
             {
                 texts.Add((string)box.GetType().GetField("msgbox_text", Members).GetValue(box));
                 All(box).OfType<Button>().First(b => b.Text == button).PerformClick();
             });
+            return texts;
         }
 
+        /// <summary>
+        /// Saves the picture alone in a new folder: Mono's file dialog deadlocks when Open is
+        /// clicked while it is still making thumbnails of a folder's other pictures.
+        /// </summary>
         public static string SavePicture(Bitmap picture)
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, "picture.png");
             picture.Save(file, ImageFormat.Png);
             return file;
         }

@@ -132,7 +132,7 @@ namespace RyijyApp
             this.Name = "ColorForm";
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            this.Text = "Palette colours";
+            this.Text = "Palette colors";
             this.Load += new System.EventHandler(this.ColorForm_Load);
             this.ResumeLayout(false);
         }

@@ -35,32 +35,31 @@ namespace RyijyApp
             this.textBox1.Size = new System.Drawing.Size(520, 440);
             this.textBox1.TabIndex = 0;
             this.textBox1.TabStop = false;
-            this.textBox1.Text = 
+            this.textBox1.Text =
                 "USER MANUAL\r\n\r\n" +
                 "Open a picture\r\n" +
                 "Choose File > Open or the Load button and pick a picture file. It shows on the canvas, " +
-                "and the info box gives its height, width and number of colours.\r\n\r\n" +
+                "and the Picture box gives its height, width and number of colors.\r\n\r\n" +
                 "Size and crop\r\n" +
-                "On the Picture tab pick a rug size from the list, or type the width and height in " +
-                "stitches and press Resize; the lock keeps the aspect ratio. To crop, give a percentage " +
-                "for each side and press Crop; No crop brings the whole picture back.\r\n\r\n" +
-                "Reduce colours\r\n" +
-                "On the Colours tab pick a preset, or a colour depth or palette from the list, and set " +
-                "the number of colours with the slider or its box. Saturation and contrast change the " +
-                "colours of the pattern.\r\n\r\n" +
-                "Edit colours and pixels\r\n" +
-                "The Edit tab lists the colours with their pixel counts. Select colours by clicking rows " +
-                "or with the picker on the canvas. Replace changes the selected colours to one colour, " +
-                "Combine merges them into their mean, Add colour adds a colour to the list, and Draw " +
-                "paints pixels with the first selected colour. Undo takes back the last edit; Reset " +
-                "reverts them all.\r\n\r\n" +
+                "On the Picture tab pick a rug size from the Size list, or type the width and height in " +
+                "stitches and press Resize; Keep aspect ratio keeps the proportions. To crop, give a " +
+                "percentage for each side and press Crop; No crop brings the whole picture back.\r\n\r\n" +
+                "Reduce colors\r\n" +
+                "On the Colors tab pick a preset, or a color depth or palette, and set the number of " +
+                "colors with the slider or its box. Saturation and contrast change the colors of the " +
+                "pattern.\r\n\r\n" +
+                "Edit colors and pixels\r\n" +
+                "The Edit tab lists the colors with their pixel counts. Select colors by clicking rows or " +
+                "by clicking the canvas. Replace changes the selected colors to one color, Combine merges " +
+                "them into their mean, Add color adds a color to the list, and Draw paints pixels with " +
+                "the first selected color. Undo takes back the last edit; Reset reverts them all.\r\n\r\n" +
                 "Save and print\r\n" +
                 "File > Save stores the pattern as a PNG picture. Print (the button or File > Print) " +
-                "shows the chart with grid, symbols and colour legend; save it as a picture or print it.\r\n\r\n" +
+                "shows the chart with grid, symbols and color legend; save it as a picture or print it.\r\n\r\n" +
                 "Palettes\r\n" +
-                "Choose DMC or one of your own palettes in the palette list to use only its colours; " +
-                "the colour list then shows their names. Tools > Palette manager creates, renames and " +
-                "deletes your palettes and edits their colours.\r\n";
+                "Choose DMC or one of your own palettes as the color depth to use only its colors; the " +
+                "color list then shows their names. Tools > Palette manager creates, renames and deletes " +
+                "your palettes and edits their colors.\r\n";
             // 
             // HelpForm
             // 

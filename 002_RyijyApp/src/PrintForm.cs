@@ -486,7 +486,7 @@ namespace RyijyApp
                     height+((mapMode == ColorMapMode.Bottom) ? colorBoxSizeUnscaled.Height : 0));
 
                 Size imageSize = this.FitSize(
-                    width, height,
+                    result.Width, result.Height,
                     colorBoxSizeUnscaled);
 
                 using(Graphics g = System.Drawing.Graphics.FromImage(result))
