@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using ColorLib;
 using RyijyApp;
 using RyijyApp.Properties;
 using Xunit;
@@ -209,28 +208,41 @@ namespace RyijyTests
             for (int x = 0; x < 64; x++)
                 for (int y = 0; y < 64; y++)
                     picture.SetPixel(x, y, Color.FromArgb(x * 4, y * 4, 100));
-            using (Form1 form = TestUi.Open(picture))
+            // The DMC entry reads dmc.txt beside the running program, here the test host.
+            string dmcFile = Path.Combine(Application.StartupPath, "dmc.txt");
+            bool placed = !File.Exists(dmcFile);
+            if (placed)
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dmc.txt"), dmcFile);
+            try
             {
-                CustomPalette dmc = new CustomPalette();
-                dmc.Load(Path.Combine(Application.StartupPath, "dmc.txt"));
-                Get<ComboBox>(form, "comboBoxColorPresets").SelectedIndex = 4; // DMC, 32 colours
-                Assert.Equal(4, Get<ComboBox>(form, "comboBoxPalette").SelectedIndex);
-                Assert.Equal(32, Processor(form).TargetColors);
-                Assert.All(Rows(form), r => Assert.Equal(dmc.GetTextAndName(r.BackColor), r.SubItems[1].Text));
-                Assert.All(Rows(form), r => Assert.NotEqual("", dmc.GetName(r.BackColor)));
+                using (Form1 form = TestUi.Open(picture))
+                {
+                    CustomPalette dmc = new CustomPalette();
+                    dmc.Load(dmcFile);
+                    Get<ComboBox>(form, "comboBoxColorPresets").SelectedIndex = 4; // DMC, 32 colours
+                    Assert.Equal(4, Get<ComboBox>(form, "comboBoxPalette").SelectedIndex);
+                    Assert.Equal(32, Processor(form).TargetColors);
+                    Assert.All(Rows(form), r => Assert.Equal(dmc.GetName(r.BackColor) + " " + dmc.GetText(r.BackColor), r.SubItems[1].Text));
+                    Assert.All(Rows(form), r => Assert.NotEqual("", dmc.GetName(r.BackColor)));
 
-                Get<ComboBox>(form, "comboBoxPalette").SelectedIndex = 3; // 8 levels a channel
-                Assert.Null(Processor(form).CustomColorPalette);
-                Assert.Equal(64, Processor(form).TargetDepthColors);
+                    Get<ComboBox>(form, "comboBoxPalette").SelectedIndex = 3; // 8 levels a channel
+                    Assert.Null(Processor(form).CustomColorPalette);
+                    Assert.Equal(64, Processor(form).TargetDepthColors);
 
-                TextBox count = Get<TextBox>(form, "textBoxColorTarget");
-                count.Text = "10";
-                TestUi.Call(form, "textBoxColorTarget_PreviewKeyDown", count, new PreviewKeyDownEventArgs(Keys.Return));
-                Assert.Equal(10, Processor(form).TargetColors);
-                count.Text = "5";
-                TestUi.Call(form, "textBoxColorTarget_PreviewKeyDown", count, new PreviewKeyDownEventArgs(Keys.Escape));
-                Assert.Equal("10", count.Text);
-                Assert.Equal(10, Processor(form).TargetColors);
+                    TextBox count = Get<TextBox>(form, "textBoxColorTarget");
+                    count.Text = "10";
+                    TestUi.Call(form, "textBoxColorTarget_PreviewKeyDown", count, new PreviewKeyDownEventArgs(Keys.Return));
+                    Assert.Equal(10, Processor(form).TargetColors);
+                    count.Text = "5";
+                    TestUi.Call(form, "textBoxColorTarget_PreviewKeyDown", count, new PreviewKeyDownEventArgs(Keys.Escape));
+                    Assert.Equal("10", count.Text);
+                    Assert.Equal(10, Processor(form).TargetColors);
+                }
+            }
+            finally
+            {
+                if (placed)
+                    File.Delete(dmcFile);
             }
         }
 

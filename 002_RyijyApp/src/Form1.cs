@@ -595,7 +595,6 @@ namespace RyijyApp
             // comboBoxSizes
             // 
             resources.ApplyResources(this.comboBoxSizes, "comboBoxSizes");
-            this.comboBoxSizes.DataSource = this.sizesBindingSource;
             this.comboBoxSizes.DisplayMember = "Size";
             this.comboBoxSizes.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.comboBoxSizes.FormattingEnabled = true;
@@ -1370,8 +1369,10 @@ namespace RyijyApp
             // comboBoxSizes lists RyijyProperties.Sizes, and comboBoxSizes_SelectedIndexChanged
             // indexes the same list by SelectedIndex.
             ryijyPropBindingSource.DataSource = imageProcessor.RyijyProperties;
-            // Mono resolves the member only when it is set after the parent's data source.
-            sizesBindingSource.DataMember = "Sizes";
+            // The sizes are listed as items rather than bound: Mono's bound combo box cannot keep
+            // index -1, which marks a typed size.
+            comboBoxSizes.Items.AddRange(imageProcessor.RyijyProperties.Sizes.ToArray());
+            comboBoxSizes.SelectedIndex = 0;
             // Initialize UI elements
             comboBoxColorPresets.SelectedIndex = 0;
             imageProcessor.ColorsChanged += new EventHandler(imageProcessor_ColorsChanged);
