@@ -1,9 +1,10 @@
 using System;
 using System.Drawing;
-using System.Reflection;
+using System.Linq;
 using System.Windows.Forms;
 using RyijyApp;
 using Xunit;
+using static RyijyTests.TestUi;
 
 namespace RyijyTests
 {
@@ -61,24 +62,17 @@ namespace RyijyTests
         {
             using (Form1 form = new Form1())
             {
-                BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
-                DrawingCanvas canvas = (DrawingCanvas)typeof(Form1).GetField("drawingCanvas1", f).GetValue(form);
-                ToolStripMenuItem menu = (ToolStripMenuItem)typeof(Form1).GetField("toolStripDropDownButton2", f).GetValue(form);
-                MethodInfo click = typeof(Form1).GetMethod("fitToolStripMenuItem_Click", f);
-                Func<string, ToolStripItem> item = tag =>
-                {
-                    foreach (ToolStripItem i in menu.DropDownItems)
-                        if ((string)i.Tag == tag) return i;
-                    return null;
-                };
+                DrawingCanvas canvas = Get<DrawingCanvas>(form, "drawingCanvas1");
+                ToolStripItemCollection items = Get<ToolStripMenuItem>(form, "toolStripDropDownButton2").DropDownItems;
+                Func<string, ToolStripItem> item = tag => items.Cast<ToolStripItem>().First(i => (string)i.Tag == tag);
                 canvas.Size = new Size(300, 200);
                 canvas.Picture = new Bitmap(30, 40);
 
-                click.Invoke(form, new object[] { item("0"), EventArgs.Empty });
+                Call(form, "fitToolStripMenuItem_Click", item("0"), EventArgs.Empty);
                 Assert.True(canvas.FitToWindow);
                 Assert.Equal(canvas.ClientSize.Height / 40f, canvas.Zoom);
 
-                click.Invoke(form, new object[] { item("100"), EventArgs.Empty });
+                Call(form, "fitToolStripMenuItem_Click", item("100"), EventArgs.Empty);
                 Assert.False(canvas.FitToWindow);
                 Assert.Equal(1f, canvas.Zoom);
                 Assert.True(((ToolStripMenuItem)item("100")).Checked);

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using RyijyApp;
 using Xunit;
+using static RyijyTests.TestUi;
 
 namespace RyijyTests
 {
@@ -19,13 +20,13 @@ namespace RyijyTests
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("fi-FI");
                 using (Form1 finnish = new Form1())
                 {
-                    Assert.Equal("&File", TestUi.Get<ToolStripMenuItem>(english, "fileToolStripMenuItem").Text);
-                    Assert.Equal("&Tiedosto", TestUi.Get<ToolStripMenuItem>(finnish, "fileToolStripMenuItem").Text);
-                    Assert.Equal("Värit", TestUi.Get<TabPage>(finnish, "tabPage2").Text);
-                    Assert.Equal("Avaa...", TestUi.Get<Button>(finnish, "buttonLoad").Text);
-                    Assert.True(TestUi.Get<ToolStripMenuItem>(finnish, "finnishToolStripMenuItem").Checked);
-                    foreach (ComboBox list in TestUi.All(english).OfType<ComboBox>())
-                        Assert.Equal(list.Items.Count, TestUi.Get<ComboBox>(finnish, list.Name).Items.Count);
+                    Assert.Equal("&File", Get<ToolStripMenuItem>(english, "fileToolStripMenuItem").Text);
+                    Assert.Equal("&Tiedosto", Get<ToolStripMenuItem>(finnish, "fileToolStripMenuItem").Text);
+                    Assert.Equal("Värit", Get<TabPage>(finnish, "tabPage2").Text);
+                    Assert.Equal("Avaa...", Get<Button>(finnish, "buttonLoad").Text);
+                    Assert.True(Get<ToolStripMenuItem>(finnish, "finnishToolStripMenuItem").Checked);
+                    foreach (ComboBox list in All(english).OfType<ComboBox>())
+                        Assert.Equal(list.Items.Count, Get<ComboBox>(finnish, list.Name).Items.Count);
                 }
             }
             finally

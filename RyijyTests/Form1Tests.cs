@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using RyijyApp;
 using RyijyApp.Properties;
 using Xunit;
+using static RyijyTests.TestUi;
 
 namespace RyijyTests
 {
@@ -18,16 +19,6 @@ namespace RyijyTests
     public class Form1Tests
     {
         static readonly Color A = Color.FromArgb(200, 100, 100), B = Color.FromArgb(0, 100, 0), C = Color.FromArgb(150, 150, 200);
-
-        static T Get<T>(Form1 form, string field)
-        {
-            return TestUi.Get<T>(form, field);
-        }
-
-        static void Do(Form1 form, string handler)
-        {
-            TestUi.Call(form, handler, form, EventArgs.Empty);
-        }
 
         static ImageProcessor Processor(Form1 form)
         {
@@ -58,18 +49,6 @@ namespace RyijyTests
             return Enumerable.Range(0, n).Select(i => Color.FromArgb(i * 5, 100, 50)).ToArray();
         }
 
-        static ListViewItem[] Rows(Form1 form)
-        {
-            ListView list = Get<ListView>(form, "listView1");
-            return Enumerable.Range(0, list.VirtualListSize).Select(i => list.Items[i]).ToArray();
-        }
-
-        static void ClickRow(Form1 form, Color color)
-        {
-            Rectangle r = Rows(form).First(i => i.BackColor.ToArgb() == color.ToArgb()).Bounds;
-            TestUi.Call(form, "listView1_MouseClick", Get<ListView>(form, "listView1"), new MouseEventArgs(MouseButtons.Left, 1, r.X + 5, r.Y + r.Height / 2, 0));
-        }
-
         static void EditTab(Form1 form)
         {
             Do(form, "buttonNext_Click");
@@ -89,7 +68,7 @@ namespace RyijyTests
         static void AddColour(Form1 form, Color color)
         {
             Get<ColorDialog>(form, "colorDialog1").Color = color;
-            TestUi.Answer(f => f.GetType().Name == "DialogForm", f => TestUi.All(f).OfType<Button>().First(b => b.Text == "OK").PerformClick());
+            Answer(f => f.GetType().Name == "DialogForm", f => All(f).OfType<Button>().First(b => b.Text == "OK").PerformClick());
             Do(form, "buttonAddColor_Click");
         }
 
@@ -122,18 +101,18 @@ namespace RyijyTests
         [Fact]
         public void OpenShowsPictureSizeAndInfoAndRefusesNoPicture()
         {
-            string text = TestUi.SavePicture(new Bitmap(1, 1));
+            string text = SavePicture(new Bitmap(1, 1));
             File.WriteAllText(text, "no picture");
-            string picture = TestUi.SavePicture(TestUi.Stripes(5, A, B, C));
+            string picture = SavePicture(Stripes(5, A, B, C));
             using (Form1 form = new Form1())
             {
                 form.Show();
-                TestUi.AnswerFileDialog(text);
-                List<string> shown = TestUi.AnswerMessageBox("OK");
+                AnswerFileDialog(text);
+                List<string> shown = AnswerMessageBox("OK");
                 Do(form, "labelKuva_Click");
                 Assert.Equal(new[] { Resources.ErrorOpenFailed }, shown);
 
-                TestUi.AnswerFileDialog(picture);
+                AnswerFileDialog(picture);
                 Do(form, "buttonLoad_Click");
                 Assert.Equal(new Size(6, 5), Get<DrawingCanvas>(form, "drawingCanvas1").Picture.Size);
                 Assert.Equal("6", Get<TextBox>(form, "textBoxWidth").Text);
@@ -146,7 +125,7 @@ namespace RyijyTests
         [Fact]
         public void SizeFromListKeepsAspectAndTypedWidthIsChecked()
         {
-            using (Form1 form = TestUi.Open(TestUi.Stripes(10, Shades(10))))
+            using (Form1 form = Open(Stripes(10, Shades(10))))
             {
                 TextBox width = Get<TextBox>(form, "textBoxWidth");
                 Get<ComboBox>(form, "comboBoxSizes").SelectedIndex = 5; // card 30 x 45, aspect lock on
@@ -154,16 +133,16 @@ namespace RyijyTests
 
                 width.Text = "40";
                 CancelEventArgs check = new CancelEventArgs();
-                TestUi.Call(form, "textBoxHeight_Validating", width, check);
+                Call(form, "textBoxHeight_Validating", width, check);
                 Assert.Equal(-1, Get<ComboBox>(form, "comboBoxSizes").SelectedIndex);
                 Assert.Equal("40", width.Text);
-                TestUi.Call(form, "textBoxWidth_Leave", width, EventArgs.Empty);
+                Call(form, "textBoxWidth_Leave", width, EventArgs.Empty);
                 Do(form, "buttonResize_Click");
                 Assert.False(check.Cancel);
                 Assert.Equal(new Size(40, 20), Processor(form).TargetImage.Size);
 
                 width.Text = "4.5";
-                TestUi.Call(form, "textBoxHeight_Validating", width, check);
+                Call(form, "textBoxHeight_Validating", width, check);
                 Assert.True(check.Cancel);
                 Assert.Equal(string.Format(Resources.ErrorSizeNotInteger, width.Tag), Get<ErrorProvider>(form, "errorProvider1").GetError(width));
             }
@@ -172,14 +151,14 @@ namespace RyijyTests
         [Fact]
         public void CropShowsCueCutsCompoundsAndGoesBack()
         {
-            using (Form1 form = TestUi.Open(TestUi.Stripes(50, Shades(50))))
+            using (Form1 form = Open(Stripes(50, Shades(50))))
             {
                 Action<string, string> side = (box, value) =>
                 {
                     TextBox tb = Get<TextBox>(form, box);
                     tb.Text = value;
                     CancelEventArgs check = new CancelEventArgs();
-                    TestUi.Call(form, "textBoxCropUp_Validating", tb, check);
+                    Call(form, "textBoxCropUp_Validating", tb, check);
                     Assert.Equal(value == "100", check.Cancel);
                 };
                 side("textBoxCropUp", "10");
@@ -215,7 +194,7 @@ namespace RyijyTests
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dmc.txt"), dmcFile);
             try
             {
-                using (Form1 form = TestUi.Open(picture))
+                using (Form1 form = Open(picture))
                 {
                     CustomPalette dmc = new CustomPalette();
                     dmc.Load(dmcFile);
@@ -231,10 +210,10 @@ namespace RyijyTests
 
                     TextBox count = Get<TextBox>(form, "textBoxColorTarget");
                     count.Text = "10";
-                    TestUi.Call(form, "textBoxColorTarget_PreviewKeyDown", count, new PreviewKeyDownEventArgs(Keys.Return));
+                    Call(form, "textBoxColorTarget_PreviewKeyDown", count, new PreviewKeyDownEventArgs(Keys.Return));
                     Assert.Equal(10, Processor(form).TargetColors);
                     count.Text = "5";
-                    TestUi.Call(form, "textBoxColorTarget_PreviewKeyDown", count, new PreviewKeyDownEventArgs(Keys.Escape));
+                    Call(form, "textBoxColorTarget_PreviewKeyDown", count, new PreviewKeyDownEventArgs(Keys.Escape));
                     Assert.Equal("10", count.Text);
                     Assert.Equal(10, Processor(form).TargetColors);
                 }
@@ -249,7 +228,7 @@ namespace RyijyTests
         [Fact]
         public void OverMaxColoursTheNoticeSwitchesToSmallerDepth()
         {
-            using (Form1 form = TestUi.Open(ManyColours()))
+            using (Form1 form = Open(ManyColours()))
             {
                 Do(form, "buttonNext_Click");
                 Label notice = Get<Label>(form, "labelColorsError");
@@ -268,10 +247,10 @@ namespace RyijyTests
         [Fact]
         public void SaturationZeroMakesPatternGrey()
         {
-            using (Form1 form = TestUi.Open(TestUi.Stripes(2, A, B, C)))
+            using (Form1 form = Open(Stripes(2, A, B, C)))
             {
                 Get<TrackBar>(form, "trackBarSaturation").Value = 0;
-                TestUi.Call(form, "trackBar2_Scroll", Get<TrackBar>(form, "trackBarSaturation"), EventArgs.Empty);
+                Call(form, "trackBar2_Scroll", Get<TrackBar>(form, "trackBarSaturation"), EventArgs.Empty);
                 Assert.Equal("0", Get<Label>(form, "labelSaturationValue").Text);
                 Assert.All(Processor(form).TargetHistogram.GetColors(), c => Assert.True(c.R == c.G && c.G == c.B));
             }
@@ -280,7 +259,7 @@ namespace RyijyTests
         [Fact]
         public void ColourListRowsSortOrdersAndPicker()
         {
-            using (Form1 form = TestUi.Open(TestUi.Stripes(1, A, B, B, B, C, C)))
+            using (Form1 form = Open(Stripes(1, A, B, B, B, C, C)))
             {
                 EditTab(form);
                 Assert.Equal(new[] { "2", "6", "4" }, Rows(form).Select(r => r.Text));
@@ -292,7 +271,7 @@ namespace RyijyTests
                     Assert.Equal(orders[i].Select(c => c.ToArgb()), Rows(form).Select(r => r.BackColor.ToArgb()));
                 }
 
-                TestUi.Call(form, "drawingCanvas1_MouseClick", Get<DrawingCanvas>(form, "drawingCanvas1"), AtPixel(form, 9, 0));
+                Call(form, "drawingCanvas1_MouseClick", Get<DrawingCanvas>(form, "drawingCanvas1"), AtPixel(form, 9, 0));
                 Assert.Equal(new[] { C.ToArgb() }, Get<List<int>>(form, "selectedColors"));
                 Assert.True(Rows(form).Single(r => r.Checked).BackColor.ToArgb() == C.ToArgb());
             }
@@ -301,7 +280,7 @@ namespace RyijyTests
         [Fact]
         public void ColourListOverTenThousandWaitsForUpdateButton()
         {
-            using (Form1 form = TestUi.Open(ManyColours()))
+            using (Form1 form = Open(ManyColours()))
             {
                 EditTab(form);
                 ListView list = Get<ListView>(form, "listView1");
@@ -319,7 +298,7 @@ namespace RyijyTests
         public void CombineMakesPixelWeightedMean()
         {
             Color red = Color.FromArgb(200, 0, 0), blue = Color.FromArgb(0, 0, 200);
-            using (Form1 form = TestUi.Open(TestUi.Stripes(1, red, red, red, blue)))
+            using (Form1 form = Open(Stripes(1, red, red, red, blue)))
             {
                 EditTab(form);
                 ClickRow(form, red);
@@ -336,7 +315,7 @@ namespace RyijyTests
         public void AddedColourIsListedAndPenPaintsIt()
         {
             Color added = Color.FromArgb(10, 200, 30);
-            using (Form1 form = TestUi.Open(TestUi.Stripes(1, A, B)))
+            using (Form1 form = Open(Stripes(1, A, B)))
             {
                 EditTab(form);
                 AddColour(form, added);
@@ -344,8 +323,8 @@ namespace RyijyTests
 
                 ClickRow(form, added);
                 Get<CheckBox>(form, "checkBoxDraw").Checked = true;
-                TestUi.Call(form, "drawingCanvas1_MouseDown", Get<DrawingCanvas>(form, "drawingCanvas1"), AtPixel(form, 3, 0));
-                TestUi.Call(form, "drawingCanvas1_MouseUp", Get<DrawingCanvas>(form, "drawingCanvas1"), AtPixel(form, 3, 0));
+                Call(form, "drawingCanvas1_MouseDown", Get<DrawingCanvas>(form, "drawingCanvas1"), AtPixel(form, 3, 0));
+                Call(form, "drawingCanvas1_MouseUp", Get<DrawingCanvas>(form, "drawingCanvas1"), AtPixel(form, 3, 0));
                 Assert.Equal(added.ToArgb(), Processor(form).TargetImage.GetPixel(3, 0).ToArgb());
                 Assert.Equal("1", Rows(form).Single(r => r.BackColor.ToArgb() == added.ToArgb()).Text);
             }
@@ -355,7 +334,7 @@ namespace RyijyTests
         public void UndoTakesBackLastEditAndResetDropsAll()
         {
             Color added = Color.FromArgb(10, 200, 30);
-            using (Form1 form = TestUi.Open(TestUi.Stripes(1, A, A, B)))
+            using (Form1 form = Open(Stripes(1, A, A, B)))
             {
                 EditTab(form);
                 Button undo = Get<Button>(form, "buttonColorBack");
@@ -383,15 +362,15 @@ namespace RyijyTests
         [Fact]
         public void SaveWritesPatternAsPngWithDefaultName()
         {
-            using (Form1 form = TestUi.Open(TestUi.Stripes(3, A, B)))
+            using (Form1 form = Open(Stripes(3, A, B)))
             {
                 string opened = Get<OpenFileDialog>(form, "openFileDialog1").FileName;
                 string expected = Path.Combine(Path.GetDirectoryName(opened), Path.GetFileNameWithoutExtension(opened) + "_rsd.png");
                 string proposed = null;
-                TestUi.Answer(f => f.GetType().Name == "DialogForm", dialog =>
+                Answer(f => f.GetType().Name == "DialogForm", dialog =>
                 {
-                    proposed = TestUi.All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text;
-                    TestUi.ClickFileDialog(dialog, TestUi.All(dialog).OfType<Button>().First(b => b.Text == "Save"));
+                    proposed = All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text;
+                    ClickFileDialog(dialog, All(dialog).OfType<Button>().First(b => b.Text == "Save"));
                 });
                 Do(form, "saveToolStripMenuItem_Click");
                 Assert.Equal(Path.GetFileName(expected), proposed);
@@ -411,7 +390,7 @@ namespace RyijyTests
             using (Form1 form = new Form1())
             {
                 form.Show();
-                List<string> shown = TestUi.AnswerMessageBox("Cancel");
+                List<string> shown = AnswerMessageBox("Cancel");
                 Do(form, "finnishToolStripMenuItem_Click");
                 Assert.Equal(new[] { Resources.NeedsRestart }, shown);
                 Assert.Equal(before, Settings.Default.Language);

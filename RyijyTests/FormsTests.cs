@@ -1,70 +1,16 @@
-using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using RyijyApp;
 using Xunit;
+using static RyijyTests.TestUi;
 
 namespace RyijyTests
 {
     public class FormsTests
     {
-        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        static object Get(Form1 form, string field)
-        {
-            return typeof(Form1).GetField(field, Private).GetValue(form);
-        }
-
-        static void Click(Form1 form, string handler, EventArgs e)
-        {
-            typeof(Form1).GetMethod(handler, Private).Invoke(form, new object[] { form, e });
-        }
-
-        /// <summary>
-        /// Runs answer on the modal form that matches once it has been open for half a second:
-        /// Mono's file dialog hangs when closed while it still makes its thumbnails.
-        /// </summary>
-        static void WhenShown(Func<Form, bool> match, Action<Form> answer)
-        {
-            Timer timer = new Timer();
-            timer.Interval = 100;
-            int ticks = 0;
-            timer.Tick += delegate
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (f.Modal && f.Visible && match(f) && ++ticks == 5)
-                    {
-                        timer.Stop();
-                        answer(f);
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-        }
-
-        /// <summary>
-        /// A shown main window with the picture opened through File > Open, the file dialog
-        /// answered with a PNG in a folder of its own.
-        /// </summary>
-        static Form1 Open(Bitmap picture)
-        {
-            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
-            picture.Save(Path.Combine(folder, "picture.png"));
-            Form1 form = new Form1();
-            form.Show();
-            ((OpenFileDialog)Get(form, "openFileDialog1")).FileName = Path.Combine(folder, "picture.png");
-            WhenShown(f => true, f => ((Button)f.AcceptButton).PerformClick());
-            Click(form, "avaaToolStripMenuItem_Click", EventArgs.Empty);
-            Directory.Delete(folder, true);
-            return form;
-        }
-
         [Fact]
         public void SelectedColoursAreReplacedWithColourChosenInColorForm()
         {
@@ -84,34 +30,26 @@ namespace RyijyTests
                 palette.AddColor(green, "2", "Green");
                 palette.AddColor(blue, "3", "Blue");
                 palette.AddColor(black, "4", "Black");
-                ((System.Collections.Generic.List<CustomPalette>)Get(form, "customPalettes")).Add(palette);
-                ComboBox palettes = (ComboBox)Get(form, "comboBoxPalette");
+                Get<List<CustomPalette>>(form, "customPalettes").Add(palette);
+                ComboBox palettes = Get<ComboBox>(form, "comboBoxPalette");
                 palettes.SelectedIndex = palettes.Items.Add(palette.PaletteName);
 
-                ((TabControl)Get(form, "tabControl1")).SelectedIndex = 2;
-                ListView list = (ListView)Get(form, "listView1");
-                for (int i = 0; i < list.VirtualListSize; ++i)
-                {
-                    ListViewItem item = list.Items[i];
-                    if (item.BackColor == red || item.BackColor == green)
-                    {
-                        Rectangle r = item.Bounds;
-                        Click(form, "listView1_MouseClick", new MouseEventArgs(MouseButtons.Left, 1, r.X + 5, r.Y + r.Height / 2, 0));
-                    }
-                }
+                Get<TabControl>(form, "tabControl1").SelectedIndex = 2;
+                ClickRow(form, red);
+                ClickRow(form, green);
 
                 string[] shown = null;
-                WhenShown(f => f is ColorForm, f =>
+                Answer<ColorForm>(f =>
                 {
                     ListView colors = f.Controls.OfType<ListView>().Single();
                     shown = colors.Items.Cast<ListViewItem>().Select(i => i.Text + " " + i.SubItems[1].Text).ToArray();
                     colors.Items[3].Selected = true;
                     ((Button)f.AcceptButton).PerformClick();
                 });
-                Click(form, "buttonUserReplace_Click", EventArgs.Empty);
+                Do(form, "buttonUserReplace_Click");
 
                 Assert.Equal(new string[] { "1 Red", "2 Green", "3 Blue", "4 Black" }, shown);
-                ImageProcessor ip = (ImageProcessor)Get(form, "imageProcessor");
+                ImageProcessor ip = Get<ImageProcessor>(form, "imageProcessor");
                 Assert.False(ip.TargetHistogram.ContainsKey(red));
                 Assert.False(ip.TargetHistogram.ContainsKey(green));
                 int count = 0;
@@ -122,7 +60,7 @@ namespace RyijyTests
         }
 
         [Fact]
-        public void ColourTestGalleryHoldsItsPicturesWithCaptions()
+        public void TestMenuShowsColourGalleryAndDumpsColourTree()
         {
             Bitmap picture = new Bitmap(40, 30);
             for (int x = 0; x < 40; ++x)
@@ -130,19 +68,48 @@ namespace RyijyTests
                     picture.SetPixel(x, y, Color.FromArgb(x * 6, y * 8, 255 - x * 6));
             using (Form1 form = Open(picture))
             {
-                Click(form, "colorTestToolStripMenuItem_Click", EventArgs.Empty);
+                Do(form, "colorTestToolStripMenuItem_Click");
 
                 GalleryForm gallery = Application.OpenForms.OfType<GalleryForm>().Single();
                 GroupBox[] boxes = gallery.Controls[0].Controls.OfType<GroupBox>().ToArray();
                 Assert.Equal(12, boxes.Length);
                 Assert.Equal("Loaded image", boxes[0].Text);
-                Assert.Same(Get(form, "loadedImage"), ((PictureBox)boxes[0].Controls[0]).Image);
+                Assert.Same(Get<Bitmap>(form, "loadedImage"), ((PictureBox)boxes[0].Controls[0]).Image);
                 for (int i = 1; i < 12; ++i)
                 {
                     Assert.StartsWith((i - 1) + ": ", boxes[i].Text);
                     Assert.Equal(new Size(200, 150), ((PictureBox)boxes[i].Controls[0]).Image.Size);
                 }
                 gallery.Close();
+
+                // The root line, unindented: its box, all the colours and all their pixels.
+                Dictionary<Color, int> colors = Get<ImageProcessor>(form, "imageProcessor").PaletteHistogram;
+                Do(form, "dumpColorTreeToolStripMenuItem_Click");
+                Assert.Matches(@"^\(\d+,\d+,\d+\)-\(\d+,\d+,\d+\) colors " + colors.Count + " pixels " + colors.Values.Sum() + "$", File.ReadLines("cubedump2.txt").First());
+                File.Delete("cubedump2.txt");
+            }
+        }
+
+        [Fact]
+        public void HelpMenuShowsAboutAndUserManual()
+        {
+            using (Form1 form = new Form1())
+            {
+                form.Show();
+                string about = null;
+                Answer<AboutBox1>(box =>
+                {
+                    about = string.Join(" ", All(box).Select(c => c.Text));
+                    All(box).OfType<Button>().Single().PerformClick();
+                });
+                Do(form, "aboutToolStripMenuItem_Click");
+                Assert.Contains(RyijyApp.Properties.Resources.MainTitle, about);
+
+                Do(form, "userManualToolStripMenuItem_Click");
+                HelpForm help = Application.OpenForms.OfType<HelpForm>().Single();
+                Assert.True(help.Visible);
+                Assert.Contains("palette", string.Join(" ", All(help).Select(c => c.Text)), System.StringComparison.OrdinalIgnoreCase);
+                help.Close();
             }
         }
     }

@@ -1,11 +1,12 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using RyijyApp;
+using RyijyApp.Properties;
 using Xunit;
+using static RyijyTests.TestUi;
 
 namespace RyijyTests
 {
@@ -26,57 +27,17 @@ namespace RyijyTests
             dmc.AddColor(Color.FromArgb(199, 43, 59), "321", "Red");
             dmc.AddColor(Color.FromArgb(19, 71, 125), "797", "Royal Blue");
             PaletteMgrForm form = new PaletteMgrForm();
-            Field("paletteFolder").SetValue(form, folder);
+            typeof(PaletteMgrForm).GetField("paletteFolder", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, folder);
             form.UserPaletteList = user;
             form.SystemPaletteList = new List<CustomPalette> { dmc };
             form.Show();
             return form;
         }
 
-        static FieldInfo Field(string name)
-        {
-            return typeof(PaletteMgrForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
-        }
-
-        static T Get<T>(PaletteMgrForm form, string name)
-        {
-            return (T)Field(name).GetValue(form);
-        }
-
-        static void Click(PaletteMgrForm form, string handler)
-        {
-            typeof(PaletteMgrForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
-        }
-
         static void New(PaletteMgrForm form, string name)
         {
             Get<TextBox>(form, "textBoxName").Text = name;
-            Click(form, "buttonNew_Click");
-        }
-
-        /// <summary>
-        /// Closes the next message box with the given answer; the returned list gets the box.
-        /// </summary>
-        static List<Form> Answer(DialogResult result)
-        {
-            List<Form> shown = new List<Form>();
-            Timer timer = new Timer();
-            timer.Interval = 100;
-            timer.Tick += delegate
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (f.Modal)
-                    {
-                        timer.Stop();
-                        shown.Add(f);
-                        f.DialogResult = result;
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-            return shown;
+            Do(form, "buttonNew_Click");
         }
 
         [Fact]
@@ -89,7 +50,7 @@ namespace RyijyTests
                 system.ClearSelection();
                 system.Rows[0].Selected = true;
                 system.Rows[2].Selected = true;
-                Click(form, "buttonCopy_Click");
+                Do(form, "buttonCopy_Click");
 
                 Assert.Equal(1, system.Rows.Count);
                 CustomPalette read = new CustomPalette();
@@ -108,10 +69,10 @@ namespace RyijyTests
             using (PaletteMgrForm form = Open())
             {
                 New(form, "wool");
-                List<Form> shown = Answer(DialogResult.OK);
+                List<string> shown = AnswerMessageBox("OK");
                 New(form, "wool");
 
-                Assert.Single(shown);
+                Assert.Equal(new[] { Resources.PaletteErrorNameExists }, shown);
                 Assert.Single(user);
                 Assert.Single(Get<ListBox>(form, "listBoxPalettes").Items);
             }
@@ -125,8 +86,8 @@ namespace RyijyTests
             {
                 New(form, "wool");
                 Assert.True(File.Exists(Path.Combine(folder, "wool_palette.txt")));
-                Answer(DialogResult.Yes);
-                Click(form, "buttonDelete_Click");
+                AnswerMessageBox("Yes");
+                Do(form, "buttonDelete_Click");
 
                 Assert.False(File.Exists(Path.Combine(folder, "wool_palette.txt")));
                 Assert.Empty(user);

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using RyijyApp;
 using Xunit;
+using static RyijyTests.TestUi;
 
 namespace RyijyTests
 {
@@ -28,26 +29,21 @@ namespace RyijyTests
             Assert.True(new PrinterSettings().IsValid, "No default printer: start cupsd and add the CUPS-PDF printer.");
             Exception failure = null;
             PrintForm shown = null;
-            using (Form1 form = TestUi.Open(picture))
+            using (Form1 form = Open(picture))
             {
-                TestUi.Answer<PrintForm>(pf =>
+                Answer<PrintForm>(pf =>
                 {
                     shown = pf;
                     try { check(pf); }
                     catch (Exception e) { failure = e; }
                     pf.Close();
                 });
-                TestUi.Call(form, "buttonPrint_Click", form, EventArgs.Empty);
+                Do(form, "buttonPrint_Click");
             }
             Assert.NotNull(shown);
             shown.Dispose();
             if (failure != null)
                 ExceptionDispatchInfo.Capture(failure).Throw();
-        }
-
-        static T Get<T>(PrintForm pf, string field)
-        {
-            return TestUi.Get<T>(pf, field);
         }
 
         /// <summary>
@@ -166,7 +162,7 @@ namespace RyijyTests
                 {
                     Bitmap bm = new Bitmap(72, 72);
                     using (Graphics g = Graphics.FromImage(bm))
-                        TestUi.Call(pf, "DrawImage", g, 72, 72);
+                        Call(pf, "DrawImage", g, 72, 72);
                     return bm;
                 };
                 Func<Bitmap, int, int, int> symbolPixels = (bm, x, y) => Count(bm, new Rectangle(x * 8, y * 8, 8, 8), c => c.ToArgb() == Color.Black.ToArgb());
@@ -190,8 +186,8 @@ namespace RyijyTests
             {
                 legend = pf.Colors.Select(c => c.ToArgb()).ToArray();
                 Get<ComboBox>(pf, "comboBoxColors").SelectedIndex = 2;
-                TestUi.AnswerFileDialog(file);
-                TestUi.Call(pf, "buttonSave_Click", pf, EventArgs.Empty);
+                AnswerFileDialog(file);
+                Do(pf, "buttonSave_Click");
             });
             using (Bitmap saved = new Bitmap(file))
             {
@@ -217,8 +213,8 @@ namespace RyijyTests
             string[] before = pdfs();
             WithPrintForm(Bands(30, 20), pf =>
             {
-                TestUi.Answer(f => f.GetType().Name == "DialogForm", f => ((Button)f.AcceptButton).PerformClick());
-                TestUi.Call(pf, "button2_Click", pf, EventArgs.Empty);
+                Answer(f => f.GetType().Name == "DialogForm", f => ((Button)f.AcceptButton).PerformClick());
+                Do(pf, "button2_Click");
                 Assert.False(pf.Visible);
             });
             string pdf = null;

@@ -28,6 +28,14 @@ namespace RyijyTests
             return (T)target.GetType().GetField(field, Members).GetValue(target);
         }
 
+        /// <summary>
+        /// Runs an event handler of a form as the form's own event.
+        /// </summary>
+        public static void Do(Form form, string handler)
+        {
+            Call(form, handler, form, EventArgs.Empty);
+        }
+
         public static IEnumerable<Control> All(Control parent)
         {
             foreach (Control c in parent.Controls)
@@ -137,8 +145,26 @@ namespace RyijyTests
             Form1 form = new Form1();
             form.Show();
             AnswerFileDialog(SavePicture(picture));
-            Call(form, "avaaToolStripMenuItem_Click", form, EventArgs.Empty);
+            Do(form, "avaaToolStripMenuItem_Click");
             return form;
+        }
+
+        /// <summary>
+        /// The rows of the main window's colour list.
+        /// </summary>
+        public static ListViewItem[] Rows(Form1 form)
+        {
+            ListView list = Get<ListView>(form, "listView1");
+            return Enumerable.Range(0, list.VirtualListSize).Select(i => list.Items[i]).ToArray();
+        }
+
+        /// <summary>
+        /// Clicks the colour list's row of a colour.
+        /// </summary>
+        public static void ClickRow(Form1 form, Color color)
+        {
+            Rectangle r = Rows(form).First(i => i.BackColor.ToArgb() == color.ToArgb()).Bounds;
+            Call(form, "listView1_MouseClick", Get<ListView>(form, "listView1"), new MouseEventArgs(MouseButtons.Left, 1, r.X + 5, r.Y + r.Height / 2, 0));
         }
 
         /// <summary>
