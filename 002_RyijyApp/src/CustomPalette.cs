@@ -59,8 +59,8 @@ namespace RyijyApp
         }
 
         /// <summary>
-        /// The palette name is the file name after the last directory separator. A trailing "_palette.txt"
-        /// (12 characters) is removed, so "wool_palette.txt" gives "wool".
+        /// The palette name is the file name after the last directory separator. A trailing
+        /// "_palette.txt" (12 characters) is removed, so "wool_palette.txt" gives "wool".
         /// </summary>
         public bool Load(string file)
         {
