@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using RyijyApp;
 using Xunit;
@@ -87,6 +90,39 @@ namespace RyijyTests
                 Do(form, "dumpColorTreeToolStripMenuItem_Click");
                 Assert.Matches(@"^\(\d+,\d+,\d+\)-\(\d+,\d+,\d+\) colors " + colors.Count + " pixels " + colors.Values.Sum() + "$", File.ReadLines("cubedump2.txt").First());
                 File.Delete("cubedump2.txt");
+            }
+        }
+
+        [Fact]
+        public void WebPageAndBugReportHandTheirAddressesToXdgOpen()
+        {
+            // The browser's stand-in: an xdg-open first on PATH that writes down its argument.
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string opened = Path.Combine(folder, "opened.txt");
+            File.WriteAllText(Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
+            Process.Start("chmod", "+x " + Path.Combine(folder, "xdg-open")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+            try
+            {
+                using (Form1 form = new Form1())
+                {
+                    form.Show();
+                    foreach (string handler in new[] { "wwwToolStripMenuItem_Click", "bugToolStripMenuItem_Click" })
+                    {
+                        int before = File.Exists(opened) ? File.ReadAllLines(opened).Length : 0;
+                        Do(form, handler);
+                        for (int i = 0; i < 100 && (!File.Exists(opened) || File.ReadAllLines(opened).Length == before); i++)
+                            Thread.Sleep(50);
+                    }
+                }
+                Assert.Equal(new[] { "http://project.example/", "http://project.example/issues/list" }, File.ReadAllLines(opened));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(folder, true);
             }
         }
 

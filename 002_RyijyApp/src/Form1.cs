@@ -2784,12 +2784,16 @@ namespace RyijyApp
         }
 
         /// <summary>
-        /// Process.Start opens the target with the shell's default handler. Only the shown error
-        /// code is reported, and other Win32 errors pass silently.
+        /// Process.Start opens the target with the shell's default handler; on Linux, where Mono
+        /// cannot start an address, xdg-open gets it. Only the shown error code is reported, and
+        /// other Win32 errors pass silently.
         /// </summary>
         private void OpenWebPage(string target) {
             try {
-                System.Diagnostics.Process.Start(target);
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    System.Diagnostics.Process.Start(new ProcessStartInfo("xdg-open", target) { UseShellExecute = false });
+                else
+                    System.Diagnostics.Process.Start(target);
             }
             catch (System.ComponentModel.Win32Exception os) {
                 // If no browser installed
