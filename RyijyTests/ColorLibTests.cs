@@ -34,6 +34,21 @@ namespace RyijyTests
             }
         }
 
+        [Fact]
+        public void PaletteMapsColourInFarthestCell()
+        {
+            Color red = Color.FromArgb(255, 0, 0), blue = Color.FromArgb(0, 0, 255);
+            CustomPalette palette = new CustomPalette();
+            palette.AddColor(red, "1", "red");
+            palette.AddColor(blue, "2", "blue");
+            using (Bitmap bm = new Bitmap(1, 1))
+            {
+                bm.SetPixel(0, 0, Color.FromArgb(0, 160, 0));
+                palette.Process(bm);
+                Assert.Contains(bm.GetPixel(0, 0).ToArgb(), new[] { red.ToArgb(), blue.ToArgb() });
+            }
+        }
+
         class ListVisitor : CubePicker.IVisitor
         {
             public List<int> Depths = new List<int>();

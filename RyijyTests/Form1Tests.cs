@@ -278,6 +278,21 @@ namespace RyijyTests
         }
 
         [Fact]
+        public void PickerTogglesRowOutOfView()
+        {
+            Color[] shades = Shades(40);
+            using (Form1 form = Open(Stripes(1, shades)))
+            {
+                EditTab(form);
+                // The first shade's row is the list's last.
+                Call(form, "drawingCanvas1_MouseClick", Get<DrawingCanvas>(form, "drawingCanvas1"), AtPixel(form, 0, 0));
+                Assert.Equal(new[] { shades[0].ToArgb() }, Get<List<int>>(form, "selectedColors"));
+                Assert.Equal(shades[0].ToArgb(), Rows(form).Last().BackColor.ToArgb());
+                Assert.True(Rows(form).Last().Checked);
+            }
+        }
+
+        [Fact]
         public void ColourListOverTenThousandWaitsForUpdateButton()
         {
             using (Form1 form = Open(ManyColours()))

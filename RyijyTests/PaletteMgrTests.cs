@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using RyijyApp;
@@ -59,6 +61,32 @@ namespace RyijyTests
                 Assert.Equal(2, read.Colors.Count);
                 Assert.True(read.Contains(Color.FromArgb(0, 0, 0)));
                 Assert.Equal("797", read.GetName(Color.FromArgb(19, 71, 125)));
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void CopiedColourIsMatchedAtOnce()
+        {
+            Color black = Color.FromArgb(0, 0, 0), blue = Color.FromArgb(19, 71, 125);
+            using (PaletteMgrForm form = Open())
+            using (Bitmap pixel = new Bitmap(1, 1))
+            {
+                New(form, "wool");
+                DataGridView system = Get<DataGridView>(form, "dataGridViewSystem");
+                Func<Color, Color> copyAndMatch = color =>
+                {
+                    system.ClearSelection();
+                    system.Rows.Cast<DataGridViewRow>().Single(r => ((CustomPalette.ColorItem)r.DataBoundItem).Color == color).Selected = true;
+                    Do(form, "buttonCopy_Click");
+                    pixel.SetPixel(0, 0, blue);
+                    user[0].Process(pixel);
+                    return pixel.GetPixel(0, 0);
+                };
+                Assert.Equal(black.ToArgb(), copyAndMatch(black).ToArgb());
+                Assert.Equal(blue.ToArgb(), copyAndMatch(blue).ToArgb());
+                // The rows are the palette's own items, so an edited name reaches the palette.
+                Assert.All(Get<DataGridView>(form, "dataGridViewUser").Rows.Cast<DataGridViewRow>(), r => Assert.Contains(r.DataBoundItem, user[0].Colors));
             }
             Directory.Delete(folder, true);
         }

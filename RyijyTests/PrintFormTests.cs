@@ -194,6 +194,7 @@ namespace RyijyTests
                 // 30 x 20 stitches, 10 stitches a band, and a legend strip below.
                 Assert.Equal(240, saved.Width);
                 Assert.InRange(saved.Height, 160 + 8, 160 + 30);
+                Assert.Equal(0, Count(saved, new Rectangle(Point.Empty, saved.Size), c => c.A == 0));
                 Assert.Equal(80 * 160, Count(saved, new Rectangle(0, 0, 80, 160), c => c.ToArgb() == A.ToArgb()));
                 Assert.Equal(80 * 160, Count(saved, new Rectangle(80, 0, 80, 160), c => c.ToArgb() == B.ToArgb()));
                 Assert.Equal(80 * 160, Count(saved, new Rectangle(160, 0, 80, 160), c => c.ToArgb() == C.ToArgb()));

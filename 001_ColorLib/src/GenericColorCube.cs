@@ -132,8 +132,9 @@ namespace ColorLib
             int g2 = (int)Math.Ceiling((double)color.G / (256.0 / cs));
             int b2 = (int)Math.Ceiling((double)color.B / (256.0 / cs));
             // Each pass widens the box by one cell per side, clamped to the cube, and stops at the
-            // first pass that finds any color; at most cubeSize passes run.
-            for (int i = 0; i < cs; i++)
+            // first pass that finds any color; at most cubeSize + 1 passes run, so the last one
+            // scans the whole cube.
+            for (int i = 0; i <= cs; i++)
             {
                 // The upper bounds are exclusive, so when a channel divides evenly (for example
                 // red 32 with cubeSize 16 gives 2 and 2) the first pass scans nothing on that

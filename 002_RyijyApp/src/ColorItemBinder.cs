@@ -75,10 +75,10 @@ namespace RyijyApp
         protected override void InsertItem(int index, CustomPalette.ColorItem item)
         {
             // Only colours the palette lacks are added, so reinserting an existing colour leaves
-            // the palette unchanged.
+            // the palette unchanged. The row is the palette's own new item.
             if( !palette.Contains(item.Color) )
             {
-                palette.Colors.Add(item);
+                item = palette.AddColor(item.Color, item.Name, item.Text);
             }
             base.InsertItem(index, item);
         }

@@ -1333,7 +1333,7 @@ namespace RyijyApp
                     if (item.BackColor == target) {
                         listView1.EnsureVisible(i);
                         item.Checked = !item.Checked;
-                        listView1.RedrawItems(item.Index, item.Index, true);
+                        listView1.RedrawItems(i, i, true);
                         // BinarySearch is only correct because selectedColors is sorted after
                         // every Add here and in listView1_MouseClick.
                         bool targetExists = selectedColors.BinarySearch(target.ToArgb()) >= 0;

@@ -491,7 +491,7 @@ namespace RyijyApp
 
                 using(Graphics g = System.Drawing.Graphics.FromImage(result))
                 {
-                    g.FillRectangle(Brushes.White,0,0,width,height);
+                    g.FillRectangle(Brushes.White,0,0,result.Width,result.Height);
                     this.Render(g,imageSize.Width,imageSize.Height, colorBoxSizeUnscaled);
                 }
 
