@@ -112,6 +112,14 @@ namespace RyijyTests
                 Do(form, "labelKuva_Click");
                 Assert.Equal(new[] { Resources.ErrorOpenFailed }, shown);
 
+                // A picture reduced to 2 colours, then the picture under test.
+                AnswerFileDialog(SavePicture(Stripes(10, Shades(10))));
+                Do(form, "buttonLoad_Click");
+                TextBox count = Get<TextBox>(form, "textBoxColorTarget");
+                count.Text = "2";
+                Call(form, "textBoxColorTarget_PreviewKeyDown", count, new PreviewKeyDownEventArgs(Keys.Return));
+                Assert.Equal(2, Processor(form).TargetColors);
+
                 AnswerFileDialog(picture);
                 Do(form, "buttonLoad_Click");
                 Assert.Equal(new Size(6, 5), Get<DrawingCanvas>(form, "drawingCanvas1").Picture.Size);
@@ -119,6 +127,9 @@ namespace RyijyTests
                 Assert.Equal("5", Get<TextBox>(form, "textBoxHeight").Text);
                 Assert.Equal(string.Format(Resources.ImagePropertiesText, 5, 6, 3), Get<Label>(form, "labelKuva").Text);
                 Assert.Equal(picture + " - " + Resources.MainTitle, form.Text);
+                // The previous picture's reduction is gone, and the size list names the new size.
+                Assert.Equal(3, Processor(form).TargetColors);
+                Assert.Equal(string.Format(Resources.RyijySizeOriginal, 6, 5), Get<ComboBox>(form, "comboBoxSizes").Text);
             }
         }
 
@@ -141,17 +152,26 @@ namespace RyijyTests
                 Assert.False(check.Cancel);
                 Assert.Equal(new Size(40, 20), Processor(form).TargetImage.Size);
 
-                width.Text = "4.5";
-                Call(form, "textBoxHeight_Validating", width, check);
-                Assert.True(check.Cancel);
-                Assert.Equal(string.Format(Resources.ErrorSizeNotInteger, width.Tag), Get<ErrorProvider>(form, "errorProvider1").GetError(width));
+                // With the lock on, leaving a box that holds no integer leaves the other box alone.
+                TextBox height = Get<TextBox>(form, "textBoxHeight");
+                height.Text = "abc";
+                Call(form, "textBoxHeight_Leave", height, EventArgs.Empty);
+                Assert.Equal("40", width.Text);
+                width.Text = "0";
+                foreach (TextBox box in new[] { height, width })
+                {
+                    check = new CancelEventArgs();
+                    Call(form, "textBoxHeight_Validating", box, check);
+                    Assert.True(check.Cancel);
+                    Assert.Equal(string.Format(Resources.ErrorSizeNotInteger, box.Tag), Get<ErrorProvider>(form, "errorProvider1").GetError(box));
+                }
             }
         }
 
         [Fact]
         public void CropShowsCueCutsCompoundsAndGoesBack()
         {
-            using (Form1 form = Open(Stripes(50, Shades(50))))
+            using (Form1 form = Open(Stripes(50, Shades(50)), ImageFormat.Gif)) // an indexed picture
             {
                 Action<string, string> side = (box, value) =>
                 {
@@ -172,8 +192,11 @@ namespace RyijyTests
                 Do(form, "buttonCrop_Click");
                 Assert.Equal(new Size(40, 45), Processor(form).TargetImage.Size);
 
+                side("textBoxCropUp", "10");
                 Do(form, "buttonNoCrop_Click");
                 Assert.Equal(new Size(100, 50), Processor(form).TargetImage.Size);
+                Assert.Equal(Rectangle.Empty, Get<DrawingCanvas>(form, "drawingCanvas1").CropCue.CropRect);
+                Assert.Equal(new[] { "100", "50" }, new[] { Get<TextBox>(form, "textBoxWidth").Text, Get<TextBox>(form, "textBoxHeight").Text });
 
                 side("textBoxCropRight", "100");
                 Assert.Equal(Resources.ErrorCropNotValid1, Get<ErrorProvider>(form, "errorProvider1").GetError(Get<TextBox>(form, "textBoxCropRight")));
@@ -245,14 +268,27 @@ namespace RyijyTests
         }
 
         [Fact]
-        public void SaturationZeroMakesPatternGrey()
+        public void SaturationZeroMakesPatternGreyAndBackKeepsChosenCount()
         {
-            using (Form1 form = Open(Stripes(2, A, B, C)))
+            using (Form1 form = Open(ManyColours()))
             {
-                Get<TrackBar>(form, "trackBarSaturation").Value = 0;
-                Call(form, "trackBar2_Scroll", Get<TrackBar>(form, "trackBarSaturation"), EventArgs.Empty);
+                TrackBar saturation = Get<TrackBar>(form, "trackBarSaturation");
+                Action<int> saturate = value =>
+                {
+                    saturation.Value = value;
+                    Call(form, "trackBar2_Scroll", saturation, EventArgs.Empty);
+                };
+                saturate(0);
                 Assert.Equal("0", Get<Label>(form, "labelSaturationValue").Text);
                 Assert.All(Processor(form).TargetHistogram.GetColors(), c => Assert.True(c.R == c.G && c.G == c.B));
+                saturate(100);
+                Assert.Equal(128 * 128, Processor(form).TargetColors);
+
+                Get<ComboBox>(form, "comboBoxColorPresets").SelectedIndex = 3; // 16 colours
+                saturate(0);
+                Assert.InRange(Processor(form).TargetColors, 1, 15);
+                saturate(100);
+                Assert.Equal(16, Processor(form).TargetColors);
             }
         }
 

@@ -128,23 +128,23 @@ namespace RyijyTests
         /// Saves the picture alone in a new folder: Mono's file dialog deadlocks when Open is
         /// clicked while it is still making thumbnails of a folder's other pictures.
         /// </summary>
-        public static string SavePicture(Bitmap picture)
+        public static string SavePicture(Bitmap picture, ImageFormat format = null)
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             string file = Path.Combine(folder, "picture.png");
-            picture.Save(file, ImageFormat.Png);
+            picture.Save(file, format ?? ImageFormat.Png);
             return file;
         }
 
         /// <summary>
         /// A shown main window with the picture opened through File > Open.
         /// </summary>
-        public static Form1 Open(Bitmap picture)
+        public static Form1 Open(Bitmap picture, ImageFormat format = null)
         {
             Form1 form = new Form1();
             form.Show();
-            AnswerFileDialog(SavePicture(picture));
+            AnswerFileDialog(SavePicture(picture, format));
             Do(form, "avaaToolStripMenuItem_Click");
             return form;
         }

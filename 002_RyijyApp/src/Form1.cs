@@ -1427,6 +1427,8 @@ namespace RyijyApp
         void imageProcessor_ResetHandler(object sender, EventArgs e)
         {
             addedColors.Clear();
+            // OriginalImage wrote the new picture's size into the listed original-size entry.
+            comboBoxSizes.Items[0] = imageProcessor.RyijyProperties.OriginalSize;
         }
 
         /// <summary>
@@ -1483,7 +1485,9 @@ namespace RyijyApp
                 // the previous image. It is set again only after the UI is reset.
                 drawingCanvas1.Picture = loadedImage;
 
+                comboBoxPalette.SelectedIndex = 0;
                 comboBoxColorPresets.SelectedIndex = 0;
+                trackBarColors2.Value = trackBarColors2.Maximum;
                 // Update size information
                 comboBoxSizes.SelectedIndex = 0;
                 textBoxHeight.Text = loadedImage.Height.ToString();
@@ -1543,8 +1547,10 @@ namespace RyijyApp
             Bitmap img = imageProcessor.OriginalImage;
             if (img == null || img.Width == 0 || img.Height == 0) 
                 return;
-            int height = Convert.ToInt32(textBoxHeight.Text);
-            int width = Convert.ToInt32(textBoxWidth.Text);
+            // Text that is no integer is left for the validator to mark.
+            int height, width;
+            if (!int.TryParse(textBoxHeight.Text, out height) || !int.TryParse(textBoxWidth.Text, out width))
+                return;
             if (height > 0)
             {
                 float ratio = (float)Convert.ToSingle(img.Width) / (float)img.Height;
@@ -1588,7 +1594,7 @@ namespace RyijyApp
 
         /// <summary>
         /// Shared by the width and height boxes, and Tag supplies the field name for the message.
-        /// Any integer deselects the size combo, whose handler ignores index -1.
+        /// Any integer above zero deselects the size combo, whose handler ignores index -1.
         /// </summary>
         private void textBoxHeight_Validating(object sender, CancelEventArgs e)
         {
@@ -1597,6 +1603,8 @@ namespace RyijyApp
             try
             {
                 int value = Convert.ToInt32(tb.Text);
+                if (value < 1)
+                    throw new FormatException();
                 errorProvider1.Clear();
                 comboBoxSizes.SelectedIndex = -1; // User value
             }
@@ -2416,7 +2424,7 @@ namespace RyijyApp
             
             Bitmap newImg = new Bitmap(width * (100-cropLeft-cropRight) / 100, 
                 height * (100 - cropUp - cropDown) / 100,
-                loadedImage.PixelFormat);
+                PixelFormat.Format32bppArgb);
             newImg.SetResolution(loadedImage.VerticalResolution, loadedImage.HorizontalResolution);
             
             using (Graphics canvas = Graphics.FromImage(newImg))
@@ -2453,6 +2461,9 @@ namespace RyijyApp
         /// </summary>
         private void buttonNoCrop_Click(object sender, EventArgs e)
         {
+            if (loadedImage == null)
+                return;
+
             textBoxCropDown.Text = "0";
             textBoxCropLeft.Text = "0";
             textBoxCropRight.Text = "0";
@@ -2464,6 +2475,9 @@ namespace RyijyApp
             imageProcessor.OriginalImage = loadedImage;
 
             croppedImage = loadedImage;
+            drawingCanvas1.CropCue.CropRect = Rectangle.FromLTRB(0, 0, 0, 0);
+            textBoxHeight.Text = loadedImage.Height.ToString();
+            textBoxWidth.Text = loadedImage.Width.ToString();
         }
 
         private void textBoxCropUp_Leave(object sender, EventArgs e)

@@ -25,6 +25,7 @@ namespace RyijyApp
         private Dictionary<Color, int> paletteHistogram = new Dictionary<Color, int>();
         private ColorHistogram targetHistogram = new ColorHistogram();
         private int removedColors;
+        private bool allColors = true;
         private int originalColors;
         private int scaledColors;
         private double diversityFactor = 1.0;
@@ -80,16 +81,18 @@ namespace RyijyApp
         public int MinRemovedColors { get { return 1; } }
 
         /// <summary>
-        /// The number of colours to keep.
+        /// The number of colours kept: the count last set, within the range the colour slider
+        /// accepts. A count set at the maximum (no reduction) follows the maximum.
         /// </summary>
         public int RemovedColors
         {
-            get { return removedColors; }
+            get { return allColors ? MaxRemovedColors : Math.Max(MinRemovedColors, Math.Min(removedColors, MaxRemovedColors)); }
             set
             {
-                if (value == removedColors)
+                if (value == RemovedColors)
                     return;
                 removedColors = value;
+                allColors = value >= MaxRemovedColors;
                 UpdateTargetImage();
             }
         }
@@ -187,20 +190,15 @@ namespace RyijyApp
                 }
                 histogram = CountColors(pixels);
             }
-            // A count that stood at the old maximum (no reduction) follows the new maximum, and
-            // any count is kept inside the range the colour slider accepts.
-            bool atMaximum = removedColors >= MaxRemovedColors;
             paletteHistogram = histogram;
-            if (atMaximum)
-                removedColors = MaxRemovedColors;
-            removedColors = Math.Max(MinRemovedColors, Math.Min(removedColors, MaxRemovedColors));
+            int kept = RemovedColors;
 
-            if (removedColors < paletteHistogram.Count)
+            if (kept < paletteHistogram.Count)
             {
                 ColorPicker picker = new ColorPicker(paletteHistogram);
                 picker.DiversityFactor = diversityFactor;
                 picker.ColorDistanceMode = colorDistanceMode;
-                picker.PickColors(removedColors);
+                picker.PickColors(kept);
                 Dictionary<int, int> map = new Dictionary<int, int>();
                 foreach (KeyValuePair<Color, Color> pair in picker.GetColorMap())
                     map[pair.Key.ToArgb()] = pair.Value.ToArgb();
