@@ -402,7 +402,12 @@ namespace RyijyTests
                 ClickRow(form, A);
                 ClickRow(form, B);
                 Do(form, "buttonCombineColors_Click");
+                ClickRow(form, added);
+                Get<CheckBox>(form, "checkBoxDraw").Checked = true;
                 Do(form, "buttonUserReset_Click");
+                Call(form, "drawingCanvas1_MouseDown", Get<DrawingCanvas>(form, "drawingCanvas1"), AtPixel(form, 0, 0));
+                Call(form, "drawingCanvas1_MouseUp", Get<DrawingCanvas>(form, "drawingCanvas1"), AtPixel(form, 0, 0));
+                Assert.Equal(A.ToArgb(), Processor(form).TargetImage.GetPixel(0, 0).ToArgb());
                 Assert.Equal(new[] { A.ToArgb(), B.ToArgb() }, Rows(form).Select(r => r.BackColor.ToArgb()));
                 Assert.Equal(new[] { "4", "2" }, Rows(form).Select(r => r.Text));
                 Assert.Equal(B.ToArgb(), Processor(form).TargetImage.GetPixel(5, 0).ToArgb());

@@ -2165,6 +2165,8 @@ namespace RyijyApp
         private void buttonUserReset_Click(object sender, EventArgs e)
         {
             Cursor = Cursors.WaitCursor;
+            foreach (Color color in addedColors)
+                selectedColors.Remove(color.ToArgb());
             addedColors.Clear();            
             recolorer.Revert();
             Cursor = Cursors.Default;
