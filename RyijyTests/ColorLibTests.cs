@@ -49,6 +49,20 @@ namespace RyijyTests
             }
         }
 
+        [Fact]
+        public void HistogramRemapKeepsColourMappedToItself()
+        {
+            Color red = Color.FromArgb(200, 30, 30), pink = Color.FromArgb(250, 150, 150);
+            ColorHistogram histogram = new ColorHistogram();
+            histogram.AddCount(red, 5);
+            histogram.AddCount(pink, 2);
+            histogram.RemapColors(new Dictionary<Color, Color> { { red, red }, { pink, red } });
+            int n = 0;
+            Assert.True(histogram.TryGetValue(red, ref n));
+            Assert.Equal(7, n);
+            Assert.Equal(1, histogram.Count);
+        }
+
         class ListVisitor : CubePicker.IVisitor
         {
             public List<int> Depths = new List<int>();

@@ -95,8 +95,8 @@ namespace ColorLib
 		}
 
         /// <summary>
-        /// Each count is added to its target before the source is removed; a color mapped to itself
-        /// is therefore removed and its count lost.
+        /// Each source is removed before its count is added to the target, so a color mapped to
+        /// itself keeps its count.
         /// </summary>
         public void RemapColors(Dictionary<Color, Color> colormap)
         {
@@ -106,8 +106,8 @@ namespace ColorLib
                 n = 0;
                 if (TryGetValue(kp.Key, ref n))
                 {
-                    AddCount(kp.Value, n);
                     Remove(kp.Key);
+                    AddCount(kp.Value, n);
                 }
             }
         }
