@@ -55,11 +55,11 @@ namespace RyijyApp
             UpdateFields();
             if (owner.InvokeRequired)
             {
-                // Invoke waits for the UI thread. If the UI thread is blocked in Sync waiting on
-                // readyEvent, invoking would deadlock, so the notice is dropped once cancellation
+                // BeginInvoke posts the notice without waiting for the UI thread, which may be
+                // blocked in Sync waiting on readyEvent. The notice is dropped once cancellation
                 // has been requested.
                 if (!worker.CancellationPending)
-                    owner.Invoke(new EventHandler(ip_ColorsChanged), new object[] { sender, e });
+                    owner.BeginInvoke(new EventHandler(ip_ColorsChanged), new object[] { sender, e });
             }
             else
             {
@@ -72,9 +72,9 @@ namespace RyijyApp
         {
             if (owner.InvokeRequired)
             {
-                // Same deadlock guard as in ip_ColorsChanged.
+                // Posted without waiting, as in ip_ColorsChanged.
                 if (!worker.CancellationPending)
-                    owner.Invoke(new EventHandler(ip_ResetHandler), new object[] { sender, e });
+                    owner.BeginInvoke(new EventHandler(ip_ResetHandler), new object[] { sender, e });
             }
             else
             {
