@@ -107,10 +107,11 @@ namespace RyijyApp
       
       public void Load(string filename)
       {
-         using(FileStream sm = new FileStream(filename, FileMode.Open))
+         using(FileStream sm = new FileStream(filename, FileMode.Open, FileAccess.Read))
          {
-            // Load the whole image
-            image = new Bitmap(sm);
+            // Load the whole image into a copy that does not need the stream after it closes
+            using(Bitmap loaded = new Bitmap(sm))
+               image = new Bitmap(loaded);
             
             bool found = false;
             long position = 0;
