@@ -86,6 +86,7 @@ namespace RyijyApp
         public bool Load(TextReader tr)
         {
             colorSearchList = null;
+            colorCache = null;
             char[] tab = new char[] { '\t' };
             // Only "#" lines that come before the first color are kept as the header. Later "#"
             // lines are read past and are lost on the next save.
@@ -412,6 +413,7 @@ namespace RyijyApp
                 name = ci.Name;
                 text = ci.Text;
                 color = ci.Color;
+                index = ci.Index;
             }
 
             public ColorItem(string n, string t, Color c)

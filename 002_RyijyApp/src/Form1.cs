@@ -2047,6 +2047,7 @@ namespace RyijyApp
                         string pathname = Application.StartupPath + @"\dmc.txt";
                         if (!customPalette.Load(pathname)) {
                             MessageBox.Show("Failed to load DMC palette");
+                            Cursor = Cursors.Default;
                             return;
                         }
                     }
@@ -2427,7 +2428,7 @@ namespace RyijyApp
             Bitmap newImg = new Bitmap(width * (100-cropLeft-cropRight) / 100, 
                 height * (100 - cropUp - cropDown) / 100,
                 PixelFormat.Format32bppArgb);
-            newImg.SetResolution(loadedImage.VerticalResolution, loadedImage.HorizontalResolution);
+            newImg.SetResolution(loadedImage.HorizontalResolution, loadedImage.VerticalResolution);
             
             using (Graphics canvas = Graphics.FromImage(newImg))
             {
@@ -3218,6 +3219,7 @@ namespace RyijyApp
                 bounds.Offset(8, 0);
             }
             e.Graphics.DrawString(e.SubItem.Text, this.Font, brush, bounds, drawFormat);
+            drawFormat.Dispose();
         }
 
         private void listView1_VirtualItemsSelectionRangeChanged(object sender, ListViewVirtualItemsSelectionRangeChangedEventArgs e)

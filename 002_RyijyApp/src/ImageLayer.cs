@@ -80,6 +80,7 @@ namespace RyijyApp
 						srcI.X, srcI.Y, srcI.Width, srcI.Height, GraphicsUnit.Pixel, imageAttr);
 				grPhoto.DrawImage(part, toI);
 			}
+			imageAttr.Dispose();
 		}
 
 		#region Event implementation

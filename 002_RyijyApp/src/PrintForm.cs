@@ -275,7 +275,7 @@ namespace RyijyApp
              // and five or more give 1. The flowing layout fills the whole cell.
              int cellWidth = tableLayout ? Convert.ToInt32(columnWidth*(1+4/pw)) : w; 
             
-             if (columnWidth < 1.0) return;
+             if (columnWidth < 1.0) { f.Dispose(); return; }
             
              bool drawSymbols = drawingCanvas1.SymbolDrawingMode != DrawingCanvas.SymbolMode.None;
              
@@ -326,6 +326,7 @@ namespace RyijyApp
              	}
     
              }
+             f.Dispose();
             
         }
         
@@ -498,6 +499,7 @@ namespace RyijyApp
                
 
                 result.Save(this.saveFileDialog1.FileName);
+                result.Dispose();
 
             }
         }

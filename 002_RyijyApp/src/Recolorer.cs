@@ -24,6 +24,7 @@ namespace RyijyApp
 				{
 					// Keep a separate copy so Revert can restore the starting state after the live
 					// image has been edited.
+					original.Dispose();
 					original = image.Clone() as Bitmap;
 				}
 				if (undoStack.Count > 0)
@@ -195,6 +196,7 @@ namespace RyijyApp
 					GraphicsUnit.Pixel,
 					attrib
 				);
+				attrib.Dispose();
 			}
 			
 			if (histogram != null)
@@ -254,6 +256,7 @@ namespace RyijyApp
 						                 0,0,baseImage.Width,baseImage.Height,
 						            GraphicsUnit.Pixel,
 						            attrib);
+						attrib.Dispose();
 					}
 				}
 			}

@@ -209,6 +209,7 @@ namespace RyijyApp
                 // being clipped.
                 sf.FormatFlags = StringFormatFlags.FitBlackBox;
                 g.DrawString(ch, bestFont, Brushes.Black, to, sf);
+                sf.Dispose();
         }
     }
 
@@ -533,7 +534,7 @@ namespace RyijyApp
             freeSymbols.Add(new LineSymbol(new float[] { 0.1f, 0.1f, 0.1f, 0.9f, 0.1f, 0.9f, 0.9f, 0.9f, 0.4f, 0.1f, 0.4f, 0.6f, 0.4f, 0.6f, 0.9f, 0.6f }));
 
             // _|
-            freeSymbols.Add(new LineSymbol(new float[] { 0.9f, 0.1f, 0.1f, 0.9f, 0.1f, 0.9f, 0.9f, 0.9f }));
+            freeSymbols.Add(new LineSymbol(new float[] { 0.9f, 0.1f, 0.9f, 0.9f, 0.1f, 0.9f, 0.9f, 0.9f }));
         }
 
         /// <summary>
@@ -543,9 +544,11 @@ namespace RyijyApp
         internal void Reset()
         {
             symbols.Clear();
+            foreach (Brush b in symbolColors.Values) b.Dispose();
             symbolColors.Clear();
             freeSymbols.Clear();
             CreateSymbols();
+            nextDummy = Convert.ToInt32('A');
         }
     }
 }
