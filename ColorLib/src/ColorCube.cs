@@ -3,7 +3,7 @@ namespace ColorLib
     /// <summary>
     /// Stores colors with a bool value only, as a set of colors.
     /// </summary>
-    public class ColorCube : ColorLib.GenericColorCube<bool>
+    public class ColorCube : GenericColorCube<bool>
     {
         public ColorCube() : base() { }
 

@@ -7,7 +7,7 @@ namespace ColorLib
     /// <summary>
     /// Represents a three dimentional array or colors with a count value.
     /// </summary>
-    public class ColorHistogram : ColorLib.GenericColorCube<int>
+    public class ColorHistogram : GenericColorCube<int>
     {
         public ColorHistogram() : base() { }
 

@@ -122,15 +122,15 @@ namespace ColorLib
         public List<Color> Find(Color color)
         {
             List<Color> result = new List<Color>();
-            double cs = (double)cubeSize;
+            double cs = cubeSize;
             // The cell edge is 256 / cubeSize color units, so with cubeSize 16 a red of 40 gives
             // floor 2 and ceiling 3.
-            int r1 = (int)Math.Floor((double)color.R / (256.0 / cs));
-            int g1 = (int)Math.Floor((double)color.G / (256.0 / cs));
-            int b1 = (int)Math.Floor((double)color.B / (256.0 / cs));
-            int r2 = (int)Math.Ceiling((double)color.R / (256.0 / cs));
-            int g2 = (int)Math.Ceiling((double)color.G / (256.0 / cs));
-            int b2 = (int)Math.Ceiling((double)color.B / (256.0 / cs));
+            int r1 = (int)Math.Floor(color.R / (256.0 / cs));
+            int g1 = (int)Math.Floor(color.G / (256.0 / cs));
+            int b1 = (int)Math.Floor(color.B / (256.0 / cs));
+            int r2 = (int)Math.Ceiling(color.R / (256.0 / cs));
+            int g2 = (int)Math.Ceiling(color.G / (256.0 / cs));
+            int b2 = (int)Math.Ceiling(color.B / (256.0 / cs));
             // Each pass widens the box by one cell per side, clamped to the cube, and stops at the
             // first pass that finds any color; at most cubeSize + 1 passes run, so the last one
             // scans the whole cube.
@@ -148,10 +148,9 @@ namespace ColorLib
                 if (r1 > 0) r1--;
                 if (g1 > 0) g1--;
                 if (b1 > 0) b1--;
-                int cs2 = cubeSize;
-                if (r2 < cs2) r2++;
-                if (g2 < cs2) g2++;
-                if (b2 < cs2) b2++;
+                if (r2 < cubeSize) r2++;
+                if (g2 < cubeSize) g2++;
+                if (b2 < cubeSize) b2++;
             }
             return result;
         }
@@ -197,15 +196,15 @@ namespace ColorLib
         public Dictionary<Color, T> FindMore(Color color, int margin)
         {
             Dictionary<Color, T> result = new Dictionary<Color, T>();
-            double cs = (double)cubeSize;
+            double cs = cubeSize;
             // The starting box is the same as in Find, but here the bounds are inclusive, so each
             // pass visits only the shell of the current box.
-            int r1 = (int)Math.Floor((double)color.R / (256.0 / cs));
-            int g1 = (int)Math.Floor((double)color.G / (256.0 / cs));
-            int b1 = (int)Math.Floor((double)color.B / (256.0 / cs));
-            int r2 = (int)Math.Ceiling((double)color.R / (256.0 / cs));
-            int g2 = (int)Math.Ceiling((double)color.G / (256.0 / cs));
-            int b2 = (int)Math.Ceiling((double)color.B / (256.0 / cs));
+            int r1 = (int)Math.Floor(color.R / (256.0 / cs));
+            int g1 = (int)Math.Floor(color.G / (256.0 / cs));
+            int b1 = (int)Math.Floor(color.B / (256.0 / cs));
+            int r2 = (int)Math.Ceiling(color.R / (256.0 / cs));
+            int g2 = (int)Math.Ceiling(color.G / (256.0 / cs));
+            int b2 = (int)Math.Ceiling(color.B / (256.0 / cs));
             for (int i = 0; i < cs; i++)
             {
                 Dictionary<Color, T> localResults = new Dictionary<Color, T>();
@@ -408,7 +407,7 @@ namespace ColorLib
                 // A missing color yields default(T), so a missing key and a stored default value
                 // look the same.
                 T res = default(T);
-                if (TryGetValue(c, ref res)) return res;
+                TryGetValue(c, ref res);
                 return res;
             }
         }
