@@ -48,7 +48,6 @@ namespace RyijyApp
         {
             hist = colors;
 
-            int max = 0;
             SortedList<int, List<Color>> list = new SortedList<int, List<Color>>();
             foreach (KeyValuePair<Color, int> kv in colors)
             {
@@ -59,14 +58,11 @@ namespace RyijyApp
                     list.Add(kv.Value, values);
                 }
                 values.Add(kv.Key);
-                // This running total is overwritten just after, so max ends up as the largest
-                // single count.
-                max += kv.Value;
             }
             // Goodness is each color's count divided by the largest count, so the most common
             // color gets 1.0. For example, counts of 50 and 200 give 0.25 and 1.0. The list is
             // filled in ascending count order, so Last is always the most popular color.
-            max = list.Count > 0 ? list.Keys[list.Count - 1] : 0;
+            int max = list.Count > 0 ? list.Keys[list.Count - 1] : 0;
             foreach (KeyValuePair<int, List<Color>> kv in list)
             {
                 foreach (Color c in kv.Value)
@@ -143,7 +139,7 @@ namespace RyijyApp
         /// taken out of the cube first, so it cannot match itself. Neighbors may be before or after
         /// it in the list.
         /// </summary>
-        public void DropColors2(int limit, double nearestDistance, int count)
+        public void DropColorsFromCube(int limit, double nearestDistance, int count)
         {
             if (unpicked.Count == 0 || count == 0)
                 return;
@@ -335,13 +331,13 @@ namespace RyijyApp
             }
         }
 
-        public Dictionary<Color, Color> GetColorMap_()
+        public Dictionary<Color, Color> GetColorMapFullSearch()
         {
             Dictionary<Color, Color> result = new Dictionary<Color, Color>();
 
-            foreach (ColorItem O in unpicked)
+            foreach (ColorItem ci in unpicked)
             {
-                Color old = O.color;
+                Color old = ci.color;
                 Color newColor = Color.Black;
                 double min = ColorPicker.MaxDistanceValue;
                 foreach (Color n in picked)
@@ -388,9 +384,9 @@ namespace RyijyApp
         {
             Dictionary<Color, Color> result = new Dictionary<Color, Color>();
 
-            foreach (ColorItem O in unpicked)
+            foreach (ColorItem ci in unpicked)
             {
-                result.Add(O.color, O.minColor);
+                result.Add(ci.color, ci.minColor);
             }
 
             ColorCube colorCube = null;
