@@ -52,36 +52,35 @@ namespace RyijyApp
                return;
 
             // saving colors and header etc.
-            StringWriter t = new StringWriter();
+            StringWriter writer = new StringWriter();
             // Format version line; Load refuses any chunk whose first line is not "1".
-            t.WriteLine("1");
-            t.WriteLine(palette.PaletteName);
-            palette.Save(t);
+            writer.WriteLine("1");
+            writer.WriteLine(palette.PaletteName);
+            palette.Save(writer);
             // encode palette string with UTF8
-            byte[] files = Encoding.UTF8.GetBytes(t.ToString());
-            //add crc and length to files
-            byte[] b = new byte[12 + files.Length];
+            byte[] data = Encoding.UTF8.GetBytes(writer.ToString());
+            //add crc and length to data
+            byte[] chunk = new byte[12 + data.Length];
             // Big-endian length of the data field only, excluding type and CRC. For example, 300
             // bytes of text gives 00 00 01 2C.
-            b[0] = Convert.ToByte((0xFF) & (files.Length >> 24));
-            b[1] = Convert.ToByte((0xFF) & (files.Length >> 16));
-            b[2] = Convert.ToByte((0xFF) & (files.Length >> 8));
-            b[3] = Convert.ToByte((0xFF) & (files.Length));
+            chunk[0] = Convert.ToByte((0xFF) & (data.Length >> 24));
+            chunk[1] = Convert.ToByte((0xFF) & (data.Length >> 16));
+            chunk[2] = Convert.ToByte((0xFF) & (data.Length >> 8));
+            chunk[3] = Convert.ToByte((0xFF) & (data.Length));
             // cocate header
-            rsDp.CopyTo(b, 4);
-            files.CopyTo(b, 8);
+            rsDp.CopyTo(chunk, 4);
+            data.CopyTo(chunk, 8);
             // insert CRC
             Crc32 crc = new Crc32();
             // The PNG chunk CRC covers the type and data but not the length, so it starts at
             // offset 4.
-            crc.InsertCrcToEnd(b, 4);
+            crc.InsertCrcToEnd(chunk, 4);
             // save length, header and CRC
-            long p = sm.Position;
             // The last 12 bytes written by image.Save are the IEND chunk (zero length, type, CRC).
             // Stepping back overwrites it, so the palette chunk lands before the end marker and
             // IEND is written again after it.
-            sm.Position = p - 12;
-            sm.Write(b,0, b.Length);
+            sm.Position -= 12;
+            sm.Write(chunk,0, chunk.Length);
             // end chunk again
             byte[] end = new byte[]{0x00, 0x00, 0x00, 0x00, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82};
             // IEND has no data, so its CRC is the fixed value over the type bytes alone.
@@ -117,10 +116,10 @@ namespace RyijyApp
             long position = 0;
             int length = 0;
             // We walk the png chunks from the start to find the palette chunk
-            byte[] int_array = new byte[8];
+            byte[] header = new byte[8];
             sm.Seek(position, SeekOrigin.Begin);
             // Eight bytes of PNG signature; only the leading 0x89 byte is tested.
-            if(sm.Read(int_array, 0, 8) != 8 || int_array[0] != 0x89)
+            if(sm.Read(header, 0, 8) != 8 || header[0] != 0x89)
             {
                palette = null;
                return;
@@ -131,18 +130,18 @@ namespace RyijyApp
                sm.Seek(position, SeekOrigin.Begin);
                // Reaching the end of the stream without finding the chunk means the file has no
                // palette.
-               if(sm.Read(int_array, 0, 8) != 8)
+               if(sm.Read(header, 0, 8) != 8)
                {
                   palette = null;
                   return;
                }
                // Chunk length is stored big-endian.
-               length = ((int)int_array[0]) << 24;
-               length += ((int)int_array[1]) << 16;
-               length += ((int)int_array[2]) << 8;
-               length += ((int)int_array[3]);
+               length = header[0] << 24;
+               length += header[1] << 16;
+               length += header[2] << 8;
+               length += header[3];
                
-               if(IsMyChunk(int_array, 4))
+               if(IsMyChunk(header, 4))
                {
                   found = true;
                } else if(length >= 0) {
@@ -158,17 +157,16 @@ namespace RyijyApp
             if(found && length > 0 && length < MAXCHUNKSIZE)
             {
                // Load the rest of ryijystitchdesigner plugin chunk
-               byte[] array = new byte[length];
+               byte[] data = new byte[length];
                // The stream already sits just past the type field, at the start of the data.
-               sm.Read(array, 0, length);
-               string file = Encoding.UTF8.GetString(array);
-               StringReader t = new StringReader(file);
+               sm.Read(data, 0, length);
+               StringReader reader = new StringReader(Encoding.UTF8.GetString(data));
                palette = new CustomPalette();
-               string ty = t.ReadLine();
-               if(ty != "1")
+               string version = reader.ReadLine();
+               if(version != "1")
                   throw new Exception("Invalid Ryijy Stitch Designer file");
-               palette.PaletteName = t.ReadLine();
-               palette.Load(t);
+               palette.PaletteName = reader.ReadLine();
+               palette.Load(reader);
             }
          }
       }
