@@ -231,7 +231,7 @@ namespace RyijyApp
 				map = colorMap;
 				if (h != null)
 				{
-					hist = h.CloneHistogram() as ColorHistogram;
+					hist = h.CloneHistogram();
 				}
 			}
 			public void Undo() {
@@ -282,7 +282,7 @@ namespace RyijyApp
 				color = image.GetPixel(pt.X,pt.Y);
 				if (h != null)
 				{
-					hist = h.CloneHistogram() as ColorHistogram;
+					hist = h.CloneHistogram();
 				}
 			}
 			public void Undo() 

@@ -147,9 +147,9 @@ namespace RyijyApp
         /// <summary>
         /// When no symbol can be used for a color, the DummySymbol is a last resort
         /// </summary>
-        private class DummySymbol : SymbolMap.ISymbolItem
+        private class DummySymbol : ISymbolItem
         {
-            private static Font[] fonts1 = new Font[] { new Font(FontFamily.GenericMonospace, 1.0f, FontStyle.Bold) ,
+            private static Font[] alphanumFonts = new Font[] { new Font(FontFamily.GenericMonospace, 1.0f, FontStyle.Bold) ,
             new Font(FontFamily.GenericMonospace, 1.5f, FontStyle.Bold) ,
             new Font(FontFamily.GenericMonospace, 2.0f, FontStyle.Bold) ,
             new Font(FontFamily.GenericMonospace, 3.0f, FontStyle.Bold) ,
@@ -160,7 +160,7 @@ namespace RyijyApp
             new Font(FontFamily.GenericMonospace, 16.0f, FontStyle.Bold) ,
             new Font(FontFamily.GenericMonospace, 24.0f, FontStyle.Bold) };
 
-            private static Font[] fonts2 = new Font[] { new Font("Symbol", 1.0f, FontStyle.Bold) ,
+            private static Font[] symbolFonts = new Font[] { new Font("Symbol", 1.0f, FontStyle.Bold) ,
             new Font("Symbol", 1.5f, FontStyle.Bold) ,
             new Font("Symbol", 2.0f, FontStyle.Bold) ,
             new Font("Symbol", 3.0f, FontStyle.Bold) ,
@@ -191,7 +191,7 @@ namespace RyijyApp
             /// </summary>
             public void Draw(Graphics g, RectangleF to)
             {
-                Font[] fonts = symbolPool == SymbolPool.Alphanum ? fonts1 : fonts2;
+                Font[] fonts = symbolPool == SymbolPool.Alphanum ? alphanumFonts : symbolFonts;
                 Font bestFont = fonts[0];
                 // find the biggest font that fits inside the drawing area
                 for (int i = 0; i < fonts.Length; i++)
