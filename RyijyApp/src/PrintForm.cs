@@ -145,9 +145,9 @@ namespace RyijyApp
         	
             
             
-            float imageRatio = Convert.ToSingle(this.image.Height) / (float)this.image.Width;
+            float imageRatio = Convert.ToSingle(this.image.Height) / this.image.Width;
             float currentRatio = Convert.ToSingle(height - colorSize.Height) 
-            	/ (float)(width - colorSize.Width);
+            	/ (width - colorSize.Width);
              
             int w;
             int h;
@@ -225,20 +225,20 @@ namespace RyijyApp
         {
         	Size result = new Size(w,h);
         	if (colors == null || colors.Count == 0) return new Size(0,0);
-            SizeF s2;
+            SizeF textSize;
             using (Font f = new Font("Arial", 8))
             {
-                s2 = g.MeasureString("XXXXXXXX",f);
+                textSize = g.MeasureString("XXXXXXXX",f);
             }
             if (mapMode == ColorMapMode.Bottom)
             {
-                int pw = Convert.ToInt32(w / s2.Width);
-                result.Height = Convert.ToInt32(Math.Ceiling((double)colors.Count / pw) * s2.Height);
+                int pw = Convert.ToInt32(w / textSize.Width);
+                result.Height = Convert.ToInt32(Math.Ceiling((double)colors.Count / pw) * textSize.Height);
             }
             else if (mapMode == ColorMapMode.Right)
             {
-                int ph = Convert.ToInt32(h / s2.Height);
-                result.Width = Convert.ToInt32(Math.Ceiling((double)colors.Count / ph) * s2.Width);
+                int ph = Convert.ToInt32(h / textSize.Height);
+                result.Width = Convert.ToInt32(Math.Ceiling((double)colors.Count / ph) * textSize.Width);
             }
             else
             {
@@ -255,27 +255,27 @@ namespace RyijyApp
             
         	 if (colors == null || colors.Count == 0 || w == 0 || h==0) return;
              Font f = new Font("Arial",8);
-             SizeF s2 = grPhoto.MeasureString("XXXXXXXX",f);
-             int ph = Convert.ToInt32(h / s2.Height);
+             SizeF textSize = grPhoto.MeasureString("XXXXXXXX",f);
+             int ph = Convert.ToInt32(h / textSize.Height);
              int pw;
              // Table layout fixes the rows to what fits the page height and derives the columns
              // from them. For example, 40 colours with 50 rows fitting give 40/50+1 = 1 column.
              // The flowing layout derives the columns from the width instead.
              if (tableLayout) pw = colors.Count / ph + 1;
-             else pw = Convert.ToInt32(w / s2.Width);
+             else pw = Convert.ToInt32(w / textSize.Width);
              int rows = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(colors.Count) / pw));
 
             
              w/= pw;
              // This holds the row height of one text line, and swatches and symbol squares are
              // drawn this tall.
-             float columnWidth = s2.Height;
+             float rowHeight = textSize.Height;
              // In table layout the swatch width shrinks as columns grow, through the integer
              // division 4/pw. One column gives 5 row heights, two give 3, three or four give 2,
              // and five or more give 1. The flowing layout fills the whole cell.
-             int cellWidth = tableLayout ? Convert.ToInt32(columnWidth*(1+4/pw)) : w; 
+             int cellWidth = tableLayout ? Convert.ToInt32(rowHeight*(1+4/pw)) : w; 
             
-             if (columnWidth < 1.0) { f.Dispose(); return; }
+             if (rowHeight < 1.0) { f.Dispose(); return; }
             
              bool drawSymbols = drawingCanvas1.SymbolDrawingMode != DrawingCanvas.SymbolMode.None;
              
@@ -286,19 +286,18 @@ namespace RyijyApp
              	
              	// With symbols, the name starts one row height further right, past the square
              	// symbol.
-             	float extraColumnSpace = drawSymbols ? columnWidth : 0;
+             	float extraColumnSpace = drawSymbols ? rowHeight : 0;
              	
              	System.Drawing.Color color = colors[i];
              	// Only the swatch fill is tinted by the matrix. The symbol, transparency test and
              	// name below use the unmodified colors[i].
              	if (m != null) color = this.MultiplyColor(color, m);
  
-             	Point p = new Point(x+(i%pw)*w,y+Convert.ToInt32((i/pw)*columnWidth));
+             	Point p = new Point(x+(i%pw)*w,y+Convert.ToInt32((i/pw)*rowHeight));
              	if (tableLayout) extraColumnSpace = cellWidth;
              	using (Brush b = new SolidBrush(color))
              	{
-             		if (!tableLayout) grPhoto.FillRectangle(b,p.X,p.Y,cellWidth,columnWidth);
-             		else grPhoto.FillRectangle(b,p.X,p.Y,cellWidth,columnWidth);
+             		grPhoto.FillRectangle(b,p.X,p.Y,cellWidth,rowHeight);
 	             	
              	}
              	// No symbol is drawn for the colour picked as transparent background.
@@ -306,14 +305,14 @@ namespace RyijyApp
                     colors[i] != this.transparentColor)
         				drawingCanvas1.Symbols.DrawSymbol(
         				   	grPhoto, 
-        				   	new RectangleF(p.X, p.Y, columnWidth, columnWidth), 
+        				   	new RectangleF(p.X, p.Y, rowHeight, rowHeight), 
         				   	colors[i]);
 
              	// Outlines and names are drawn only when a row is more than 4 pixels tall. Smaller
              	// rows show swatches only.
-             	if (columnWidth > 4.0)
+             	if (rowHeight > 4.0)
              	{
-             		grPhoto.DrawRectangle(tableLayout ? Pens.Black : Pens.White,p.X,p.Y,w,columnWidth);
+             		grPhoto.DrawRectangle(tableLayout ? Pens.Black : Pens.White,p.X,p.Y,w,rowHeight);
 	             	// With symbols or in table layout the text is black. Otherwise it sits on the
 	             	// swatch and turns white when the colour's brightness is below 0.4.
 	             	if (this.colorPalette != null)
@@ -321,7 +320,7 @@ namespace RyijyApp
             			tableLayout ? " "+colorPalette.GetTextAndName(colors[i]) : colorPalette.GetName(colors[i]),
             			f,
             			drawSymbols || tableLayout ? Brushes.Black : (colors[i].GetBrightness() < 0.4 ? Brushes.White : Brushes.Black),
-            			RectangleF.FromLTRB(p.X + extraColumnSpace, p.Y, p.X+w, p.Y+columnWidth));
+            			RectangleF.FromLTRB(p.X + extraColumnSpace, p.Y, p.X+w, p.Y+rowHeight));
              	
              	}
     
@@ -610,10 +609,9 @@ namespace RyijyApp
 
         private void comboBoxColors_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int selectedIndex = comboBoxColors.SelectedIndex;
             // Items are in the order none, right, bottom, own page. Any other index falls back to
             // none.
-            switch (selectedIndex) 
+            switch (comboBoxColors.SelectedIndex) 
         	{ 
 				case 0: 
 					mapMode = ColorMapMode.None;
