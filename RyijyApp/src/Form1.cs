@@ -1553,13 +1553,13 @@ namespace RyijyApp
                 return;
             if (height > 0)
             {
-                float ratio = (float)Convert.ToSingle(img.Width) / (float)img.Height;
-                textBoxWidth.Text = (Convert.ToInt32((float)ratio * height)).ToString();
+                float ratio = Convert.ToSingle(img.Width) / img.Height;
+                textBoxWidth.Text = (Convert.ToInt32(ratio * height)).ToString();
             }
             else
             {
-                float ratio = (float)Convert.ToSingle(img.Height) / (float)img.Width;
-                textBoxHeight.Text = (Convert.ToInt32((float)ratio * width)).ToString();
+                float ratio = Convert.ToSingle(img.Height) / img.Width;
+                textBoxHeight.Text = (Convert.ToInt32(ratio * width)).ToString();
             }
         }
 
@@ -2132,9 +2132,7 @@ namespace RyijyApp
                 // ColorDialog.CustomColors takes Win32 COLORREF values laid out as 0x00BBGGRR, so
                 // red and blue swap places and alpha is zeroed. For example, pure red FFFF0000
                 // becomes 0x000000FF.
-                Color cInv = Color.FromArgb(0,c.B,c.G,c.R); // To make color dialog understand right
-                int customColor = cInv.ToArgb();
-                customColors[index] = customColor;
+                customColors[index] = Color.FromArgb(0,c.B,c.G,c.R).ToArgb(); // To make color dialog understand right
                 ++index;
             }
 
@@ -2155,7 +2153,7 @@ namespace RyijyApp
                 // Rebuilding from R, G and B gives an opaque colour without a known-color name.
                 // Color equality compares names too, so this lets it match histogram colours by
                 // value.
-                target = Color.FromArgb(col.R, colorDialog1.Color.G, colorDialog1.Color.B);
+                target = Color.FromArgb(col.R, col.G, col.B);
             }
             recolorer.RemapColors(selCol, target);
         }
@@ -2521,7 +2519,7 @@ namespace RyijyApp
 
         private void buttonSortColors_Click(object sender, EventArgs e)
         {
-            if ((int)colorOrder < (int)ColorOrdering.SortBySaturation)
+            if (colorOrder < ColorOrdering.SortBySaturation)
                 colorOrder = colorOrder + 1;
             else
                 colorOrder = ColorOrdering.SortByCount;
@@ -2643,7 +2641,7 @@ namespace RyijyApp
                     return;
                 }
                 Color col = colorDialog1.Color;
-                c = Color.FromArgb(col.R, colorDialog1.Color.G, colorDialog1.Color.B);
+                c = Color.FromArgb(col.R, col.G, col.B);
             }
             // A colour already listed or in the histogram is ignored. New ones are shown with a
             // count of 0.
@@ -2904,8 +2902,7 @@ namespace RyijyApp
                 ip.DiversityFactor = ((double)i/10);
                 ip.RemovedColors = 10;
                 ip.UpdateTargetImage();
-                string str;
-                str = string.Format("{0}: {1} colors df={2}", i, ip.TargetColors, ip.DiversityFactor);
+                string str = string.Format("{0}: {1} colors df={2}", i, ip.TargetColors, ip.DiversityFactor);
                 fm.AddImage(ip.TargetImage, str);
             }
             fm.Show();
@@ -2938,8 +2935,7 @@ namespace RyijyApp
                 {
                     ip.ColorDistanceMode = mode;
                     ip.UpdateTargetImage();
-                    string str;
-                    str = mode.ToString() + " " + ip.TargetColors;
+                    string str = mode.ToString() + " " + ip.TargetColors;
                     fm.AddImage(ip.TargetImage, str);
                 }
             }

@@ -56,7 +56,7 @@ namespace RyijyApp
 			// Thick lines widen with screen resolution: at 96 dpi Ceiling(0.96) is 1, so width 2;
 			// at 144 dpi width 3. Below the grid limit they stay 1 unit wide.
 			float gridWidth = zoom >= gridLimit ?
-				1 + Convert.ToInt32(Math.Ceiling((double)(grPhoto.DpiX / 100f))) : 1;
+				1 + Convert.ToInt32(Math.Ceiling(grPhoto.DpiX / 100f)) : 1;
 
 			#region Initialize grid pens
 			switch (gridStyle)
