@@ -14,7 +14,7 @@ using static RyijyTests.TestUi;
 namespace RyijyTests
 {
     /// <summary>
-    /// The main window's jobs, driven through its own handlers as a user would.
+    /// The main window, driven through its own handlers as a user would.
     /// </summary>
     public class Form1Tests
     {

@@ -13,7 +13,7 @@ using static RyijyTests.TestUi;
 namespace RyijyTests
 {
     /// <summary>
-    /// The print form's jobs, the form opened by the main window's Print button on an opened picture.
+    /// The print form, opened by the main window's Print button on an opened picture.
     /// </summary>
     public class PrintFormTests
     {
